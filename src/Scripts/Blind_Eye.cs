@@ -1,0 +1,141 @@
+using DG.Tweening;
+using UnityEngine;
+
+public class Blind_Eye : MonoBehaviour
+{
+	[SerializeField]
+	private Animator ani;
+
+	private Vector2 target_pos;
+
+	private Vector2 speed_v2;
+
+	private float dodge_speed = 150f;
+
+	private float acceleration = 1500f;
+
+	private float bite_timer;
+
+	private bool is_shrink;
+
+	public void Init()
+	{
+		target_pos = Vector2.zero;
+		speed_v2 = Vector2.zero;
+	}
+
+	public void Do_Update()
+	{
+		if (bite_timer > 0f)
+		{
+			bite_timer -= Time.deltaTime;
+		}
+		Do_Move();
+		Do_Scale();
+	}
+
+	public void Ani_End()
+	{
+		if (bite_timer > 0f || Game_Manager.Ins().Awake_Buff_Count > 0)
+		{
+			ani.Play("Blind_Close_1", 0, 0f);
+			return;
+		}
+		int num = Random.Range(1, 6);
+		string stateName = "Blind_Close_" + num;
+		ani.Play(stateName, 0, 0f);
+	}
+
+	public void Be_Bite(Vector2 pos)
+	{
+		if (bite_timer < 3f)
+		{
+			bite_timer = 3f;
+		}
+		if (Game_Manager.Ins().Awake_Buff_Count <= 0)
+		{
+			is_shrink = true;
+			base.transform.DOKill(complete: false);
+			base.transform.localScale = new Vector3(220f, 220f, 1f);
+			base.transform.DOScale(180f, 3f);
+		}
+		dodge_speed = 1500f;
+		ani.Play("Blind_Close_1", 0, 0f);
+		target_pos = pos;
+		speed_v2 = Vector2.zero;
+	}
+
+	public void Energy_Drink()
+	{
+		if (Game_Manager.Is_Blind)
+		{
+			base.transform.DOKill(complete: false);
+			base.transform.localScale = new Vector3(220f, 220f, 1f);
+			is_shrink = false;
+			ani.Play("Blind_Close_1", 0, 0f);
+		}
+	}
+
+	private void Do_Scale()
+	{
+		if (Game_Manager.Ins().Awake_Buff_Count <= 0 && !is_shrink)
+		{
+			is_shrink = true;
+			base.transform.DOScale(180f, 3f);
+		}
+	}
+
+	private void Do_Move()
+	{
+		Vector2 a = base.transform.position;
+		Vector2 vector = target_pos - a;
+		float num = dodge_speed * Time.deltaTime;
+		if (!Is_In_Save_Area() || Math_Utils.Get_Dis_SQR(vector) <= num * num)
+		{
+			Set_Target();
+			vector = target_pos - a;
+			dodge_speed = 100f;
+		}
+		else
+		{
+			float num2 = acceleration * Time.deltaTime;
+			Vector2 a2 = vector * dodge_speed / Math_Utils.Get_Dis(vector);
+			Vector2 a3 = a2 - speed_v2;
+			if (Math_Utils.Get_Dis_SQR(a3) <= num2 * num2)
+			{
+				speed_v2 = a2;
+			}
+			else
+			{
+				a3 = a3 * num2 / Math_Utils.Get_Dis(a3);
+				speed_v2 += a3;
+			}
+		}
+		Vector3 position = a + speed_v2 * Time.deltaTime;
+		base.transform.position = position;
+	}
+
+	private void Set_Target()
+	{
+		target_pos = new Vector2(Random.Range(Define.SAVE_AREA.xMin, Define.SAVE_AREA.xMax), Random.Range(Define.SAVE_AREA.yMin, Define.SAVE_AREA.yMax));
+	}
+
+	public void Tap_Pos(Vector2 pos)
+	{
+		target_pos = pos;
+		dodge_speed = 500f;
+	}
+
+	private bool Is_In_Save_Area()
+	{
+		if (target_pos.x < Define.CREATE_AREA.xMin || target_pos.x > Define.CREATE_AREA.xMax)
+		{
+			return false;
+		}
+		if (target_pos.y < Define.SAVE_AREA.yMin || target_pos.y > Define.SAVE_AREA.yMax)
+		{
+			return false;
+		}
+		return true;
+	}
+}
