@@ -360,13 +360,13 @@ public class Game_Manager : MonoBehaviour {
                         }
                     } else {
                         if (Is_Tutorial) {
-                            if (Tutorial_Mgr.tutorial_step >= Define.Tutorial_Step.Eye_Effect) {
+                            if (Tutorial_Mgr.tutorial_step >= Define.Tutorial_Step.Free_Kill) {
                                 if (total_alive < CREATE_LIMIT) {
                                     create_timer = 0.15f;
                                     Add_Mosquito(sd);
                                     create_count--;
                                 }
-                            } else if ((total_alive <= 0 || (Tutorial_Mgr.tutorial_step >= Define.Tutorial_Step.Dart_Skill && Tutorial_Mgr.tutorial_step <= Define.Tutorial_Step.Backpack_Stage)) && total_alive < CREATE_LIMIT) {
+                            } else if ((total_alive <= 0 || (Tutorial_Mgr.tutorial_step >= Define.Tutorial_Step.Get_Item && Tutorial_Mgr.tutorial_step <= Define.Tutorial_Step.Item_Package)) && total_alive < CREATE_LIMIT) {
                                 create_timer = Random.Range(0.85f, 1.15f) * sd.Generate_Speed * Create_Factor; //spawn per second multi
                                 Add_Mosquito(sd);
                                 create_count--;
@@ -629,7 +629,7 @@ public class Game_Manager : MonoBehaviour {
         Add_Effect(is_break_dark, vp, angle, scale, effect_name, sk, end_callback, event_list);
     }
 
-    public void Add_Effect(bool is_break_dark, Vector3 pos, Vector3 angle, Vector3 scale, string effect_name, Rule.Skill_Data sk, Define.CallBack end_callback = null, params Define.CallBack[] event_list) {
+    public void Add_Effect(bool is_break_dark, Vector3 pos, Vector3 angle, Vector3 scale, string effect_name, Rule.Skill_Data sk = null, Define.CallBack end_callback = null, params Define.CallBack[] event_list) {
         Effect effect = null;
         if (dead_effect_pool.Count > 0) {
             effect = dead_effect_pool.Pop();

@@ -21,7 +21,7 @@ public class Effect : MonoBehaviour
 
 	protected float scale_f;
 
-	public virtual void Do_Effect(string name, Rule.Skill_Data sk, Define.CallBack cb = null, params Define.CallBack[] event_list)
+	public virtual void Do_Effect(string name, Rule.Skill_Data sk = null, Define.CallBack cb = null, params Define.CallBack[] event_list)
 	{
 		skill_data = sk;
 		end_callback = cb;

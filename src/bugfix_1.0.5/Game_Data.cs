@@ -155,6 +155,7 @@ public class Game_Data
 	public void New_Data()
 	{
 		instance = this;
+		Game_Version = "1.05";
 		Nick_Name = "";
 		Register_Data_Changed = false;
 		Fighting_Character = Define.Character.Father;

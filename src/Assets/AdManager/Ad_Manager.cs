@@ -25,7 +25,7 @@ public class Ad_Manager : MonoBehaviour {
         return pangle_mgr.Has_FullScreen_Ad_Ready();
     }
 
-    public void Show_Ad(bool force_show, Define.Ad_CallBack cb) {
+    public void Show_Ad(bool is_closeable, Define.Ad_CallBack cb) {
         if (Game_Timer.Has_Update_Time) {
             TimeSpan sp = Game_Timer.GameTimer - Game_Data.Ins().Last_Ad_Show_Time;
             if (sp.TotalSeconds >= 180) {
@@ -33,7 +33,7 @@ public class Ad_Manager : MonoBehaviour {
                 Game_Data.Ins().Last_Ad_Show_Time = Game_Timer.GameTimer;
             }
             else {
-                if (!force_show) {
+                if (!is_closeable) {
                     Show_CD_Float(sp.TotalSeconds);
                     return;
                 }

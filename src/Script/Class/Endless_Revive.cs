@@ -79,7 +79,7 @@ public class Endless_Revive : Menu_Manager
 
 	private void Do_Revive()
 	{
-		Game_UI_Root.Ins().Set_Point_Blocker(blocked: false);
+		Game_UI_Root.Ins().Set_Point_Blocker(is_active: false);
 		Game_UI_Root.Ins().Close_Menu();
 		Game_Manager.Ins().Player_Revive();
 	}

@@ -36,7 +36,7 @@ public class Mode_Select_Mgr : Menu_Manager
     private void Refresh_Mode_Select()
     {
         string stage_index = Game_Manager.Stage_Index;
-        Stage_Data stage_data = Sys_Data.Ins().Stage[stage_index];
+        Rule.Stage_Data stage_data = Sys_Data.Ins().Stage[stage_index];
         Stage_Lock s_lock = Game_Data.Ins().Stage_Lock[stage_index];
         // 双倍数量
         if (s_lock.Unlock_Double_Amount)

@@ -183,7 +183,7 @@ public class Mosquito : MonoBehaviour
               Change_State(Define.Mosquito_State.Drink);
               ani.Play(ani_key + "_bite");
 
-              if (Game_Manager.Is_Tutorial == true && Tutorial_Mgr.tutorial_step == Define.Tutorial_Step.Enter)
+              if (Game_Manager.Is_Tutorial == true && Tutorial_Mgr.tutorial_step == Define.Tutorial_Step.Mosquito_Create)
               {
                 Game_Manager.Ins().Tutorial_Go_Next();
               }

@@ -128,7 +128,7 @@ public class Shop_Mgr : Menu_Manager {
         active_pop.Peek().Do_Show(id);
     }
 
-    public void Open_Package(string id,int m_type,int show_count,List<Rule.Skill_Data> s_list)
+    public void Open_Package(string id,int m_type,int show_count,List<Rule.Skill_Data> s_list = null)
     {
         is_cover_close = true;
         pop_cover.SetActive(true);

@@ -1,0 +1,90 @@
+// The start: Unity's part as host. Loads scene "cover", runs frames of 1/60 s and reads
+// commands from standard input (wait S, click Type[#n].Method [arg], mouse X Y, show).
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class Game_Host
+{
+    // What Unity does before the first frame; tests boot through this too.
+    public static void Boot(string server, string prefs)
+    {
+        Stubs.Engine.Reset();
+        if (server != null) WebOperator.WebOperatorFunctions.Server_Address = server;
+        Stubs.Engine.Prefs_File = prefs;
+        Stubs.Engine.Screen_Width = 640;
+        Stubs.Engine.Screen_Height = 1136;
+        Stubs.Engine.Frame_Time = 1f / 60;
+        Stubs.Engine.Scene_Builder = Scenes.Build;
+        Stubs.Engine.Load_Scene("cover");
+    }
+
+    // click Type.Method [arg] or Type#n.Method [arg]: a public method of the n-th active component.
+    public static object Click(string target, string arg = null)
+    {
+        int dot = target.LastIndexOf('.');
+        string type = target.Substring(0, dot), method = target.Substring(dot + 1);
+        int n = 1, hash = type.IndexOf('#');
+        if (hash >= 0) { n = int.Parse(type.Substring(hash + 1)); type = type.Substring(0, hash); }
+        Component c = Stubs.Engine.Active_Components().Where(x => x.GetType().Name == type).Skip(n - 1).FirstOrDefault();
+        if (c == null) throw new ArgumentException("no active " + type + (hash >= 0 ? "#" + n : ""));
+        MethodInfo m = c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+            .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));
+        if (m == null) throw new ArgumentException("no public " + type + "." + method);
+        object[] args = arg == null ? new object[0] : new[] { Convert_Arg(arg, m.GetParameters()[0].ParameterType) };
+        return m.Invoke(c, args);
+    }
+
+    static object Convert_Arg(string arg, Type t)
+    {
+        if (t.IsEnum) return Enum.Parse(t, arg);
+        return Convert.ChangeType(arg, t, CultureInfo.InvariantCulture);
+    }
+
+    // show: the active scene's name, then each active Text as path: text.
+    public static string Show()
+    {
+        var lines = new System.Collections.Generic.List<string> { SceneManager.GetActiveScene().name };
+        foreach (Text t in Stubs.Engine.Active_Components().OfType<Text>())
+            lines.Add(Stubs.Engine.Path(t.transform) + ": " + t.text);
+        return string.Join("\n", lines);
+    }
+
+    public static void Command(string line)
+    {
+        string[] w = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+        if (w.Length == 0) return;
+        switch (w[0])
+        {
+            case "wait": Stubs.Engine.Run(float.Parse(w[1], CultureInfo.InvariantCulture)); break;
+            case "click": Click(w[1], w.Length > 2 ? w[2] : null); break;
+            case "mouse":
+                Input.mousePosition = new Vector3(float.Parse(w[1], CultureInfo.InvariantCulture), float.Parse(w[2], CultureInfo.InvariantCulture), 0);
+                break;
+            case "show": Console.WriteLine(Show()); break;
+            default: Console.WriteLine("unknown command: " + line); break;
+        }
+    }
+
+    static void Main(string[] args)
+    {
+        string server = null, prefs = null;
+        for (int i = 0; i + 1 < args.Length; i++)
+        {
+            if (args[i] == "--server") server = args[++i];
+            else if (args[i] == "--prefs") prefs = args[++i];
+        }
+        Boot(server, prefs);
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            try { Command(line); }
+            catch (Exception e) { Console.WriteLine((e.InnerException ?? e).ToString()); }
+        }
+        Stubs.Engine.Quit();
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for I2 Localization (I2.Loc plug-in): no translations exist, so a term comes back as itself.
+using UnityEngine;
+
+namespace I2.Loc
+{
+    public static class LocalizationManager
+    {
+        public static string CurrentLanguage { get; set; } = "English";
+
+        public static string GetTermTranslation(string Term, bool FixForRTL = true, int maxLineLengthForRTL = 0, bool ignoreRTLnumbers = true,
+            bool applyParameters = false, GameObject localParametersRoot = null, string overrideLanguage = null, bool allowLocalizedParameters = true) => Term;
+    }
+}

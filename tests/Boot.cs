@@ -1,0 +1,53 @@
+// Boots the game as the host does, on a fresh PlayerPrefs file, with or without the server stand-in.
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Boot
+{
+    static Game_Server server;
+    static int port;
+
+    // The server stand-in, started once in this process; without it the setting points at a closed port.
+    public static string Server(bool up)
+    {
+        if (!up) return "127.0.0.1:" + Free_Port();
+        if (server == null) { port = Free_Port(); server = Game_Server.Start(port); }
+        return "127.0.0.1:" + port;
+    }
+
+    static int Free_Port()
+    {
+        var l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start();
+        int p = ((IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        return p;
+    }
+
+    public static string New_Prefs()
+    {
+        return Path.Combine(Path.GetTempPath(), "mosquito-test-" + Guid.NewGuid().ToString("N") + ".json");
+    }
+
+    // Boot into the cover and run the first frames.
+    public static void Cover(bool server_up = true, string prefs = null)
+    {
+        Game_Host.Boot(Server(server_up), prefs ?? New_Prefs());
+        Stubs.Engine.Run(0.5f);
+    }
+
+    // Cover, then enter as the tap on the cover does, until scene "start" is up.
+    public static void Start(string prefs = null)
+    {
+        Cover(true, prefs);
+        Game_Host.Click("Cover_UI_Root.enter_game");
+        Stubs.Engine.Run(3f);
+        Assert.Equal("start", SceneManager.GetActiveScene().name);
+    }
+}
