@@ -26,6 +26,8 @@ public static class Game_Scene
         Scenes.Float_Tip(ui);
         Scenes.Set(ui, "rect_trans", canvas.GetComponent<RectTransform>());
         Scenes.Set(ui, "buff_prefab", Resources.Load<GameObject>("Prefabs/Buff_Element"));
+        Inside(ui, "shield_obj", "shield", "shield_icon", "shield_bar_trans", "shield_bar", "shield_bar_sp");
+        Inside(ui, "boss_hp_bar_obj", "boss_potrait_img", "boss_hp_img");
 
         for (int i = 0; i < 5; i++)
         {
@@ -35,7 +37,9 @@ public static class Game_Scene
         }
         var menus = Scenes.Get<List<Menu_Manager>>(ui, "window_menus");
         menus.Add(Scenes.Obj("Ad_On_Start", root, false).AddComponent<Ad_On_Start>());
-        menus.Add(Scenes.Obj("Victory_Stage", root, false).AddComponent<Victory_Stage>());
+        Victory_Stage victory = Scenes.Obj("Victory_Stage", root, false).AddComponent<Victory_Stage>();
+        Inside(victory, "unlock_obj", "unlock_rank", "unlock_icon", "unlock_type", "unlock_info");
+        menus.Add(victory);
         menus.Add(Scenes.Obj("Failure_Stage", root, false).AddComponent<Failure_Stage>());
         menus.Add(Scenes.Obj("Endless_Revive", root, false).AddComponent<Endless_Revive>());
 
@@ -59,5 +63,12 @@ public static class Game_Scene
         pop.gameObject.SetActive(false);
         for (int i = 0; i < 14; i++)
             Scenes.Get<List<GameObject>>(ui.tutorial_mgr, "tutorial_list").Add(Scenes.Obj("Tutorial_" + i, ui.tutorial_mgr.transform, false));
+    }
+
+    // Parts shown and hidden with their holder sit inside it.
+    static void Inside(object o, string holder, params string[] parts)
+    {
+        Transform h = Scenes.Get<GameObject>(o, holder).transform;
+        foreach (string p in parts) Scenes.Get<Component>(o, p).transform.SetParent(h);
     }
 }

@@ -1,8 +1,10 @@
 // Boots the game as the host does, on a fresh PlayerPrefs file, with or without the server stand-in.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -35,9 +37,26 @@ public static class Boot
         return Path.Combine(Path.GetTempPath(), "mosquito-test-" + Guid.NewGuid().ToString("N") + ".json");
     }
 
+    // Each run of the game is a new process: the game's statics go back to what they held before the first boot.
+    static Dictionary<FieldInfo, object> first_statics;
+    static void Fresh_Statics()
+    {
+        if (first_statics == null)
+        {
+            first_statics = new Dictionary<FieldInfo, object>();
+            foreach (Type t in typeof(Game_Data).Assembly.GetTypes())
+                if (!t.ContainsGenericParameters)
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (!f.IsLiteral && !f.IsInitOnly) first_statics[f] = f.GetValue(null);
+        }
+        foreach (var kv in first_statics) kv.Key.SetValue(null, kv.Value);
+    }
+
     // Boot into the cover and run the first frames.
     public static void Cover(bool server_up = true, string prefs = null)
     {
+        Stubs.Engine.Reset();
+        Fresh_Statics();
         Game_Host.Boot(Server(server_up), prefs ?? New_Prefs());
         Stubs.Engine.Run(0.5f);
     }

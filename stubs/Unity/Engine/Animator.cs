@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Animator (Unity engine): plays a state's clip from the clip table
-// Resources/Animations/clips.json and calls its animation events by method name, in game time.
+// Resources/Animations (every .json file there, one per scene) and calls its animation events by method name, in game time.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
@@ -27,9 +27,10 @@ namespace UnityEngine
             if (table == null)
             {
                 table = new Dictionary<string, Clip>();
-                var text = Resources.Load<TextAsset>("Animations/clips")?.text;
-                if (text != null)
-                    foreach (var p in JsonDocument.Parse(text).RootElement.EnumerateObject()) table[p.Name] = Parse(p.Value);
+                var dir = System.IO.Path.Combine(Stubs.Engine.Data_Path, "Resources", "Animations");
+                if (System.IO.Directory.Exists(dir))
+                    foreach (var file in System.IO.Directory.GetFiles(dir, "*.json").OrderBy(f => f))
+                        foreach (var p in JsonDocument.Parse(System.IO.File.ReadAllText(file)).RootElement.EnumerateObject()) table[p.Name] = Parse(p.Value);
             }
             return table.TryGetValue(name.Replace("(Clone)", "") + "/" + key, out var c) || table.TryGetValue(key, out c) ? c : null;
         }

@@ -1,8 +1,8 @@
-// Stand-in for UnityEngine.Networking (Unity engine): UnityWebRequest over real HTTP (HttpClient on a thread).
+// Stand-in for UnityEngine.Networking (Unity engine): UnityWebRequest over real HTTP. The request
+// is answered within the frame that sends it, so a run is the same however fast the host runs frames.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
-using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
@@ -32,18 +32,15 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             op = new UnityWebRequestAsyncOperation { webRequest = this };
-            Task.Run(async () =>
+            try
             {
-                try
-                {
-                    using var res = await client.SendAsync(msg);
-                    responseCode = (long)res.StatusCode;
-                    downloadHandler.text = await res.Content.ReadAsStringAsync();
-                    if (responseCode >= 400) error = "HTTP/1.1 " + responseCode + " " + res.ReasonPhrase;
-                }
-                catch (Exception e) { isNetworkError = true; error = e.Message; }
-                op.done = true;
-            });
+                using var res = client.Send(msg);
+                responseCode = (long)res.StatusCode;
+                downloadHandler.text = res.Content.ReadAsStringAsync().Result;
+                if (responseCode >= 400) error = "HTTP/1.1 " + responseCode + " " + res.ReasonPhrase;
+            }
+            catch (Exception e) { isNetworkError = true; error = e.Message; }
+            op.done = true;
             return op;
         }
         public void Dispose() => msg?.Dispose();
