@@ -43,7 +43,7 @@ public static class Cover_Scene
         Audio_Manager audio = root.AddComponent<Audio_Manager>();
         Scenes.Set(audio, "audio_list", Scenes.Arts<AudioClip>(Clips));
         Texture_Manager tex = root.AddComponent<Texture_Manager>();
-        tex.Character_Potrait = Scenes.Arts<Sprite>("Character_Potrait", 4);
+        tex.Character_Potrait = Scenes.Arts<Sprite>("Character_Potrait", System.Enum.GetValues(typeof(Define.Character)).Length);
         tex.Buff_Ring = Scenes.Arts<Sprite>("Buff_Ring", 3);
         tex.Achieve_Cups = Scenes.Arts<Sprite>("Achieve_Cups", 3);
         tex.Amount_Mode = Scenes.Arts<Sprite>("Amount_Mode", 7);

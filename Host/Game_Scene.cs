@@ -9,7 +9,10 @@ public static class Game_Scene
     public static void Build()
     {
         Scenes.Obj("Camera").AddComponent<Camera_Manager>();
-        Scenes.Obj("Particle_Manager").AddComponent<Particle_Manager>();
+        // The scent bag's and the cold wind's particles.
+        Particle_Manager pm = Scenes.Obj("Particle_Manager").AddComponent<Particle_Manager>();
+        Scenes.Get<List<ParticleSystem>>(pm, "scent_bag").Add(Scenes.Obj("Scent_Bag", pm.transform).AddComponent<ParticleSystem>());
+        Scenes.Get<List<ParticleSystem>>(pm, "cold_wind").Add(Scenes.Obj("Cold_Wind", pm.transform).AddComponent<ParticleSystem>());
 
         // The blind eye: its animator's Ani_End events call it; its collider is the lit area blind-mode skills look into.
         Game_Manager gm = Scenes.Obj("Game_Manager").AddComponent<Game_Manager>();

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Linq;
 using System.Reflection;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -57,6 +58,7 @@ public static class Boot
     {
         Stubs.Engine.Reset();
         Fresh_Statics();
+        Stubs.Engine.Data_Path = typeof(Boot).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "Assets").Value;
         Game_Host.Boot(Server(server_up), prefs ?? New_Prefs());
         Stubs.Engine.Run(0.5f);
     }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public class Skill_Swallow : Skill {
-    List<Mosquito> target_list;
+    List<Mosquito> target_list = new List<Mosquito>();
 
     public override void Do_Skill() {
         if (!Can_Use()) {
@@ -114,7 +114,7 @@ public class Skill_Swallow : Skill {
             mo.Stop_Be_Vacuum();
         }
 
-        Destroy(buff_ele.gameObject);
+        if (buff_ele != null) Destroy(buff_ele.gameObject);
         buff_ele = null;
 
         Audio_Manager.Ins().set_vacuum_se(false);

@@ -306,7 +306,7 @@ public class Upgrade_Pop : Shop_Pop
 
     public void Return()
     {
-        Factory_Mgr.Ins().Close_Pop();
+        Factory_Mgr.Ins().Close_Upgrade_Pop();
     }
 
     void Do_Upgrade()
