@@ -49,7 +49,7 @@ public static class Game_Host
     public static string Show()
     {
         var lines = new System.Collections.Generic.List<string> { SceneManager.GetActiveScene().name };
-        foreach (Text t in Stubs.Engine.Active_Components().OfType<Text>())
+        foreach (Text t in Stubs.Engine.Active_Components().OfType<Text>().Where(t => t.enabled))
             lines.Add(Stubs.Engine.Path(t.transform) + ": " + t.text);
         return string.Join("\n", lines);
     }

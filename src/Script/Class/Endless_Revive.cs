@@ -29,7 +29,7 @@ public class Endless_Revive : Menu_Manager
 		skip_timer_txt.text = ((int)skip_timer).ToString() + " " + LocalizationManager.GetTermTranslation("UI_Revive_Skip");
 		if (Game_Manager.Ins().ad_revive && Game_Manager.Ins().free_revive)
 		{
-			Skip();
+			skip_timer = 0f; // skips on the next Update, once Show_Menu has pushed this menu
 		}
 	}
 
