@@ -18,7 +18,7 @@ namespace NTP
             return instance;
         }
 
-        //local time; with no answer the game clock as it is (the device clock until one answer came)
+        //local time; with no answer the game clock as it is
         public DateTime GetNetworkTime()
         {
             try
@@ -49,7 +49,7 @@ namespace NTP
             {
                 Debug.Log("NTP: " + e.Message);
             }
-            return Game_Timer.Has_Update_Time ? Game_Timer.GameTimer : DateTime.Now;
+            return Game_Timer.GameTimer;
         }
     }
 }
