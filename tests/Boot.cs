@@ -71,4 +71,13 @@ public static class Boot
         Stubs.Engine.Run(3f);
         Assert.Equal("start", SceneManager.GetActiveScene().name);
     }
+
+    // Taps the nearest mosquito, as the hand does where the player touches.
+    public static void Tap_Nearest()
+    {
+        Mosquito m = Game_Manager.Ins().mosquito_list.Where(x => x != null && x.hp > 0).OrderByDescending(x => x.dis).FirstOrDefault();
+        if (m == null) return;
+        UnityEngine.Input.mousePosition = m.transform.localPosition + new UnityEngine.Vector3(320, 568, 0);
+        Game_Manager.Ins().Do_Skill(0);
+    }
 }

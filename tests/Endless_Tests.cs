@@ -42,22 +42,13 @@ public class Endless_Tests
         Game_Host.Click("Reinforce_Mgr.Apply");
     }
 
-    // Taps the nearest mosquito, as the hand does where the player touches.
-    static void Tap()
-    {
-        Mosquito m = Gm.mosquito_list.Where(x => x != null && x.hp > 0).OrderByDescending(x => x.dis).FirstOrDefault();
-        if (m == null) return;
-        Input.mousePosition = m.transform.localPosition + new Vector3(320, 568, 0);
-        Gm.Do_Skill(0);
-    }
-
     // Runs frames until done, tapping or not, taking the first item whenever a wave's reinforcement shows.
     static void Run_Until(Func<bool> done, float seconds, bool tap)
     {
         for (int f = 0; f < seconds * 60 && !done(); f++)
         {
             if (Active("reinforce_mgr")) Take(0);
-            if (tap && f % 10 == 0) Tap();
+            if (tap && f % 10 == 0) Boot.Tap_Nearest();
             E.Run_Frame();
         }
         Assert.True(done());

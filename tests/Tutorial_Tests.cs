@@ -27,15 +27,6 @@ public class Tutorial_Tests
         Assert.True(Game_Manager.Is_Tutorial);
     }
 
-    // Taps the nearest mosquito, as the hand does where the player touches.
-    static void Tap()
-    {
-        Mosquito m = Gm.mosquito_list.Where(x => x != null && x.hp > 0).OrderByDescending(x => x.dis).FirstOrDefault();
-        if (m == null) return;
-        Input.mousePosition = m.transform.localPosition + new Vector3(320, 568, 0);
-        Gm.Do_Skill(0);
-    }
-
     [Fact]
     public void The_Tutorial_Runs_Its_Panels_Items_And_Boss_From_First_Step_To_Last()
     {
@@ -60,7 +51,7 @@ public class Tutorial_Tests
                 if (new[] { 1, 4, 9, 10, 11 }.Any(Panel)) Game_Host.Click("Tutorial_Mgr.Go_Next");
                 else if (Panel(6) || Panel(7) || Panel(8)) Game_UI_Root.Ins().btn_list[Panel(6) ? 1 : Panel(7) ? 2 : 3].Click();
                 // Taps where it asks for kills; at the boss, 20 s without taps first: the player cannot die.
-                else if (Panel(3) || s == Step.Normal_Hit || s == Step.Monster_Group || s == Step.Free_Kill || rest > 20) Tap();
+                else if (Panel(3) || s == Step.Normal_Hit || s == Step.Monster_Group || s == Step.Free_Kill || rest > 20) Boot.Tap_Nearest();
             }
             E.Run_Frame();
         }

@@ -128,10 +128,7 @@ public class Start_UI_Root : UI_Root
     {
         if (Game_Manager.Stage_Index != id)
         {
-            Game_Manager.Is_Double_Amount = false;
-            Game_Manager.Is_Double_Hp = false;
-            Game_Manager.Is_Blind = false;
-            Game_Manager.Is_One_Blood = false;
+            Clear_Modes();
         }
         Game_Manager.Is_Endless = false;
         Game_Manager.Stage_Index = id;
@@ -147,11 +144,16 @@ public class Start_UI_Root : UI_Root
         }
         Game_Manager.Is_Endless = true;
         Game_Manager.Is_Tutorial = false;
+        Clear_Modes();
+        character_select();
+    }
+
+    private void Clear_Modes()
+    {
         Game_Manager.Is_Double_Amount = false;
         Game_Manager.Is_Double_Hp = false;
         Game_Manager.Is_Blind = false;
         Game_Manager.Is_One_Blood = false;
-        character_select();
     }
 
     public void character_select()
