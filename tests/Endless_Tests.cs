@@ -180,6 +180,9 @@ public class Endless_Tests
         Assert.Equal(16, Gm.blood);
         Assert.DoesNotContain(Gm.mosquito_list, m => m != null && m.hp > 0);
         Assert.False(Active("Endless_Revive"));
+        Game_Host.Click("Game_UI_Root.System_Menu");
+        Assert.True(Active("pause_obj") && !Scenes.Get<bool>(Gm, "is_game_start"));
+        Game_Host.Click("Game_UI_Root.Resume");
         Run_Until(() => Gm.total_alive > 0, 5, false);
 
         Die();
@@ -224,6 +227,7 @@ public class Endless_Tests
         Take(0);
         Die();
         Game_Host.Click("Endless_Revive.Skip");
+        Assert.True(Active("record_obj"));
         Game_Data g = Game_Data.Ins();
         Assert.Equal(Gm.kill_reward, g.Highest_Score);
         Assert.Equal(Gm.kills_count, g.Record_Kill);
@@ -240,6 +244,13 @@ public class Endless_Tests
         Assert.Contains("float_tip_txt: UI_Ranking_Error_Pop_Success", Game_Host.Show());
         var server = (Game_Server)typeof(Boot).GetField("server", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
         Assert.Equal(score, server.Players[SystemInfo.deviceUniqueIdentifier].Score);
+
+        Game_Host.Click("Start_UI_Root.Close_Menu");
+        Game_Host.Click("Start_UI_Root.character_select");
+        Game_Host.Click("Character_Select_Mgr.Apply_Click");
+        E.Run(1f);
+        Assert.Equal("start", SceneManager.GetActiveScene().name);
+        Assert.False(Game_Manager.Is_Endless);
     }
 
     [Fact]
@@ -249,6 +260,7 @@ public class Endless_Tests
         Take(0);
         Die();
         Game_Host.Click("Endless_Revive.Skip");
+        Assert.False(Active("record_obj"));
         Assert.Equal(1000000, Game_Data.Ins().Highest_Score);
         Assert.Equal(7, Game_Data.Ins().Record_Wave);
     }

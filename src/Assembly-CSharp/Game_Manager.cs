@@ -827,6 +827,7 @@ public class Game_Manager : MonoBehaviour {
     }
     public void Player_Revive() {
         blood = blood_limit;
+        is_game_end = false;
         for (int i = mosquito_list.Count - 1; i >= 0; --i) {
             Mosquito msq = mosquito_list[i];
             if (msq != null) {

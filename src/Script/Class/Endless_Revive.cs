@@ -29,7 +29,7 @@ public class Endless_Revive : Menu_Manager
 		skip_timer_txt.text = ((int)skip_timer).ToString() + " " + LocalizationManager.GetTermTranslation("UI_Revive_Skip");
 		if (Game_Manager.Ins().ad_revive && Game_Manager.Ins().free_revive)
 		{
-			skip_timer = 0f; // skips on the next Update, once Show_Menu has pushed this menu
+			skip_timer = 0f;
 		}
 	}
 
@@ -86,6 +86,7 @@ public class Endless_Revive : Menu_Manager
 
 	public void Skip()
     {
+        Game_UI_Root.Ins().Show_Endless_Result();
         if (Game_Data.Ins().Highest_Score < Game_Manager.Ins().kill_reward)
         {
             Game_Data.Ins().Record_Kill = Game_Manager.Ins().kills_count;
@@ -94,6 +95,5 @@ public class Endless_Revive : Menu_Manager
             Game_Data.Ins().Record_Wave = Game_Manager.Ins().endless_stage_count;
         }
         Save_Load_Manager.Ins().Save_Game();
-        Game_UI_Root.Ins().Show_Endless_Result();
     }
 }

@@ -55,6 +55,7 @@ public class Start_UI_Root : UI_Root
     void Start()
     {
         Audio_Manager.Ins().play_bgm("BGM_Menu");
+        Game_Manager.Is_Endless = false;
         switch (Game_Manager.Auto_Enter_ID)
         {
             case 1: // 战斗返回
