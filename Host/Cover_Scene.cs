@@ -51,6 +51,8 @@ public static class Cover_Scene
         tex.Blind_Mode = Scenes.Arts<Sprite>("Blind_Mode", 7);
         tex.Blood_Mode = Scenes.Arts<Sprite>("Blood_Mode", 7);
         tex.Skill_Rank = Scenes.Arts<Sprite>("Skill_Rank", 7).ToList();
+        tex.Stage_BG_normal = Scenes.Art<Sprite>("Stage_BG_normal");
+        tex.Stage_BG_lock = Scenes.Art<Sprite>("Stage_BG_lock");
         tex.Skill_Type_Icon = Scenes.Arts<Sprite>("Skill_Type_Icon", System.Enum.GetValues(typeof(Define.Skill_Type)).Length).ToList();
         Sys_Data data = Sys_Data.Ins();
         Scenes.Set(tex, "Mosquito_Icon_List", Scenes.Arts<Sprite>(new[] { "NoUse", "Normal_1", "UnKnow" }.Concat(data.Monster.Values.Select(m => m.Icon_Key))));

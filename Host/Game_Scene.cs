@@ -21,7 +21,7 @@ public static class Game_Scene
         eye.transform.localScale = new Vector3(220, 220, 1);
         Scenes.Set(eye, "ani", eye.gameObject.AddComponent<Animator>());
         gm.collider = eye.gameObject.AddComponent<CapsuleCollider2D>();
-        gm.collider.size = new Vector2(200, 200);
+        gm.collider.size = new Vector2(1, 1);
 
         GameObject canvas = Scenes.Obj("Game_UI_Root");
         Game_UI_Root ui = canvas.AddComponent<Game_UI_Root>();

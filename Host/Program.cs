@@ -1,5 +1,5 @@
 // The start: Unity's part as host. Loads scene "cover", runs frames of 1/60 s and reads
-// commands from standard input (wait S, click Type[#n].Method [arg], mouse X Y, show).
+// commands from standard input (wait S, click Type[#n].Method [arg], mouse X Y, drag DY SPEED, show, active NAME).
 using System;
 using System.Globalization;
 using System.Linq;
@@ -23,7 +23,8 @@ public static class Game_Host
         Stubs.Engine.Load_Scene("cover");
     }
 
-    // click Type.Method [arg] or Type#n.Method [arg]: a public method of the n-th active component.
+    // click Type.Method [arg] or Type#n.Method [arg]: a public method of the n-th active component,
+    // or a public UnityEvent field of it (a button's onClick, a field's onEndEdit), invoked with arg as its string.
     public static object Click(string target, string arg = null)
     {
         int dot = target.LastIndexOf('.');
@@ -34,6 +35,9 @@ public static class Game_Host
         if (c == null) throw new ArgumentException("no active " + type + (hash >= 0 ? "#" + n : ""));
         MethodInfo m = c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
             .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));
+        object ev = c.GetType().GetField(method)?.GetValue(c);
+        if (m == null && ev != null && ev.GetType().Name.StartsWith("UnityEvent"))
+            return ev.GetType().GetMethod("Invoke").Invoke(ev, arg == null ? new object[0] : new object[] { arg });
         if (m == null) throw new ArgumentException("no public " + type + "." + method);
         object[] args = arg == null ? new object[0] : new[] { Convert_Arg(arg, m.GetParameters()[0].ParameterType) };
         return m.Invoke(c, args);
@@ -54,6 +58,38 @@ public static class Game_Host
         return string.Join("\n", lines);
     }
 
+    // drag DY SPEED: the active scroll view's content dragged to y = DY and let go with this vertical speed; after
+    // a frame it springs back within its bounds. The view reports its normalized position as it moves.
+    public static void Drag(float y, float speed)
+    {
+        ScrollRect scroll = Stubs.Engine.Active_Components().OfType<ScrollRect>().First();
+        var content = (RectTransform)scroll.viewport.GetChild(0);
+        void Move(float to, float v)
+        {
+            content.anchoredPosition = new Vector2(0, to);
+            scroll.velocity = new Vector2(0, v);
+            float range = content.rect.height - scroll.viewport.rect.height;
+            scroll.onValueChanged.Invoke(new Vector2(0, range > 0 ? 1 - to / range : 1));
+        }
+        Move(y, speed);
+        scroll.OnEndDrag(null);
+        Stubs.Engine.Run_Frame();
+        Move(Math.Clamp(y, 0, Math.Max(0, content.rect.height - scroll.viewport.rect.height)), 0);
+    }
+
+    // active NAME: each object named NAME with its path, and whether it is active in the hierarchy.
+    public static string Active(string name)
+    {
+        var lines = new System.Collections.Generic.List<string>();
+        void Walk(Transform t)
+        {
+            if (t.name == name) lines.Add(Stubs.Engine.Path(t) + ": " + t.gameObject.activeInHierarchy);
+            for (int i = 0; i < t.childCount; i++) Walk(t.GetChild(i));
+        }
+        foreach (GameObject g in Stubs.Engine.Roots()) Walk(g.transform);
+        return string.Join("\n", lines);
+    }
+
     public static void Command(string line)
     {
         string[] w = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
@@ -65,7 +101,9 @@ public static class Game_Host
             case "mouse":
                 Input.mousePosition = new Vector3(float.Parse(w[1], CultureInfo.InvariantCulture), float.Parse(w[2], CultureInfo.InvariantCulture), 0);
                 break;
+            case "drag": Drag(float.Parse(w[1], CultureInfo.InvariantCulture), float.Parse(w[2], CultureInfo.InvariantCulture)); break;
             case "show": Console.WriteLine(Show()); break;
+            case "active": Console.WriteLine(Active(w[1])); break;
             default: Console.WriteLine("unknown command: " + line); break;
         }
     }

@@ -41,7 +41,7 @@ public static class Start_Scene
         Fill<GameObject>(gym, "mark_list", 4);
         Fill<GameObject>(gym, "life_list", 16);
 
-        // Factory: the three tabs' element prefabs, the flying item, its pops as pop_list indexes them (the upgrade
+        // Factory: the three tabs' element prefabs, its red dot, the flying item, its pops as pop_list indexes them (the upgrade
         // pop's animator calls its Effect_End), hidden until opened.
         Factory_Mgr factory = Menu<Factory_Mgr>();
         Factory_UI factory_ui = Scenes.Get<Factory_UI>(factory, "factory_ui");
@@ -50,6 +50,7 @@ public static class Start_Scene
         Put(Scenes.Get<Storage_UI>(factory, "storage_ui"), "element_prefab", Prefab("Skill_Element_Package"));
         Put(factory, "item_prefab", Prefab("Item_UI"));
         Fill<GameObject>(factory, "switch_tags", 3);
+        Fill<GameObject>(factory, "red_dot_list", 1);
         var factory_pops = Scenes.Get<List<Shop_Pop>>(factory, "pop_list");
         Pop<Factory_Pop>(factory, factory_pops);
         Bars(Pop<Package_Pop>(factory, factory_pops));
@@ -74,7 +75,7 @@ public static class Start_Scene
         foreach (Item_UI item in Fill<Item_UI>(chest, "ele_list", 10)) Scenes.Get<List<GameObject>>(chest, "go_list").Add(item.gameObject);
         Bars(Pop<Package_Pop>(shop, shop_pops));
 
-        // Handbook (its pop hidden), achievements, settings (sliders 0-100, nickname field), sign-in (7 days).
+        // Handbook (its pop hidden), achievements (a red dot a tab), settings (sliders 0-100, nickname field), sign-in (7 days).
         Handbook_Mgr handbook = Menu<Handbook_Mgr>();
         Put(handbook, "element_prefab", Prefab("Handbook_Element"));
         Scenes.Get<GameObject>(handbook, "pop_cover").SetActive(false);
@@ -82,6 +83,7 @@ public static class Start_Scene
         Achievement_Mgr achievement = Menu<Achievement_Mgr>();
         Put(achievement, "element_prefab", Prefab("Achieve_Element"));
         Fill<GameObject>(achievement, "switch_tags", 3);
+        foreach (string tab in new[] { "stage_red_dot", "kill_red_dot", "item_red_dot" }) Fill<GameObject>(achievement, tab, 1);
         Setting_Mgr setting = Menu<Setting_Mgr>();
         Slider bgm = Scenes.Get<Slider>(setting, "BGM_slider"), se = Scenes.Get<Slider>(setting, "SE_slider");
         bgm.maxValue = se.maxValue = 100;

@@ -64,11 +64,13 @@ public class Factory_Tests
     public void Produce_One_Swatter_Per_30_Seconds_And_Collect_It()
     {
         Open(g => { g.Factory_Lv = 1; g.Skill_Lock["Firework"] = true; });
+        Assert.Contains(": True", Game_Host.Active("red_dot_list_0"));
         Click("Factory_Element.Reset_Line");
         Assert.Equal(2, Active<Produce_Select_Element>());
         Click("Produce_Select_Element.Click");
         Assert.Equal("Swatter", Line.Item_Index);
         Assert.Equal(0, Active<Produce_Select_Pop>());
+        Assert.Contains(": False", Game_Host.Active("red_dot_list_0"));
 
         Stubs.Engine.Run(30.5f);
         Assert.Equal(1, Line.Produced_Count);

@@ -73,6 +73,7 @@ public class Menu_Tests
         string prefs = Open("achievement", g => { g.Achieve_Stage["1"] = 0; g.Achieve_Kill_Type["Normal_1"] = 60; });
         Achieve_Tip_Mgr tip = Achieve_Tip_Mgr.Ins();
         Assert.Equal((1, 1, 0), (tip.stage_active_count, tip.kill_active_count, tip.item_active_count));
+        Assert.True(On("achieve_red_dot") && On("stage_red_dot_0") && On("kill_red_dot_0") && !On("item_red_dot_0"));
         Assert.True(On("true_btn"));
         Game_Host.Click("Achieve_Element.Get_Reward");
         Assert.Equal(300 + Define.ACHIEVE_REWARD[0], Game_Data.Ins().Gold);
@@ -85,6 +86,8 @@ public class Menu_Tests
         Game_Host.Click("Achieve_Element.Get_Reward");
         Assert.Equal("60/300", Text("Achieve_Element(Clone)/process_txt"));
         Assert.Equal(0, tip.kill_active_count);
+        Stubs.Engine.Run_Frame();
+        Assert.False(On("achieve_red_dot") || On("kill_red_dot_0"));
         Game_Data saved = Saved(prefs);
         Assert.Equal(300 + 2 * Define.ACHIEVE_REWARD[0], saved.Gold);
         Assert.Equal(1, saved.Achieve_Kill_Get["Normal_1"]);
@@ -92,6 +95,8 @@ public class Menu_Tests
         Game_Data.Ins().Achieve_Produce_Skill["Swatter"] = 30;
         Stubs.Engine.Run_Frame();
         Assert.Equal(1, tip.item_active_count);
+        Stubs.Engine.Run_Frame();
+        Assert.True(On("achieve_red_dot") && On("item_red_dot_0"));
     }
 
     [Fact]

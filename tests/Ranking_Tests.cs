@@ -46,18 +46,10 @@ public class Ranking_Tests
         Stubs.Engine.Run(1f);
     }
 
-    // A drag of the list's content to y, let go with this speed; the content then springs back.
+    // A drag of the list's content to y, let go with this speed, as the host's drag does.
     static void Drag(float y, float speed)
     {
-        SpecialScrollRect scroll = Comp<VerticalItemsShowerScript>().scroll_rect;
-        var content = (RectTransform)scroll.viewport.GetChild(0);
-        content.anchoredPosition = new Vector2(0, y);
-        scroll.velocity = new Vector2(0, speed);
-        scroll.onValueChanged.Invoke(new Vector2(0, 1));
-        scroll.OnEndDrag(null);
-        content.anchoredPosition = Vector2.zero;
-        scroll.velocity = Vector2.zero;
-        Stubs.Engine.Run(1f);
+        Game_Host.Command(FormattableString.Invariant($"drag {y} {speed}"));
     }
 
     // The rows' texts of one kind, top down.
@@ -84,7 +76,7 @@ public class Ranking_Tests
 
         Game_Host.Click("Start_UI_Root.setting");
         Stubs.Engine.Run(0.1f);
-        Comp<NickNameInSetting>().input_field.onEndEdit.Invoke("Jerry");
+        Game_Host.Command("click InputField#2.onEndEdit Jerry");
         Game_Host.Click("Start_UI_Root.rankingList");
         Stubs.Engine.Run(1f);
         Assert.Equal("Jerry", Me(s).Nickname);
@@ -129,14 +121,13 @@ public class Ranking_Tests
         Upload("bob", "Bob", 800);
         Drag(-200, 0);
         Assert.Equal(new[] { "Ann", "Me" }, Rows("name_text"));
-        Stubs.Engine.Run(10f);
+        Stubs.Engine.Run(11f);
         Drag(-200, 0);
         Assert.Equal(new[] { "Ann", "Bob", "Me" }, Rows("name_text"));
 
         Tab("HofListButtonClick");
         Assert.Equal(new[] { "6", "5", "4", "3", "2" }, Rows("room_text"));
         Drag(400, 20);
-        Comp<VerticalItemsShowerScript>().scroll_rect.onValueChanged.Invoke(Vector2.zero);
         Assert.Equal("1", Rows("room_text").Last());
         Assert.Equal("P1", Rows("name_text").Last());
     }
@@ -147,17 +138,15 @@ public class Ranking_Tests
         Game_Server s = Server();
         string prefs = Boot.New_Prefs();
         Boot.Start(prefs);
-        NickNameAlerterScript alert = Comp<NickNameAlerterScript>();
         Game_Host.Click("NickNameAlerterScript.OnClick");
-        alert.input_field.text = "";
-        alert.confirmer.onClick.Invoke();
+        Game_Host.Command("click Button#2.onClick");
         Assert.Equal("UI_Nickname_Hint_Not_Empty", Tip());
-        alert.input_field.text = "bad name!";
-        alert.confirmer.onClick.Invoke();
+        Game_Host.Command("click InputField#1.set_text bad name!");
+        Game_Host.Command("click Button#2.onClick");
         Assert.Equal("UI_Nickname_Hint_Illegal", Tip());
         Assert.Equal("", Game_Data.Ins().Nick_Name);
-        alert.input_field.text = "Tom_2";
-        alert.confirmer.onClick.Invoke();
+        Game_Host.Command("click InputField#1.set_text Tom_2");
+        Game_Host.Command("click Button#2.onClick");
         Stubs.Engine.Run(1f);
         Assert.Equal("Tom_2", Game_Data.Ins().Nick_Name);
         Assert.Contains("Tom_2", File.ReadAllText(prefs));
@@ -243,11 +232,10 @@ public class Ranking_Tests
         Game_Data.Ins().Nick_Name = "Tom";
         Game_Host.Click("Start_UI_Root.setting");
         Stubs.Engine.Run(0.1f);
-        UnityEngine.UI.InputField field = Comp<NickNameInSetting>().input_field;
-        field.onEndEdit.Invoke("");
+        Game_Host.Click("InputField#2.onEndEdit", "");
         Assert.Equal("UI_Nickname_Hint_Sugg_Not_Empty", Tip());
-        Assert.Equal("Tom", field.text);
-        field.onEndEdit.Invoke("nineteen_characters");
+        Assert.Equal("Tom", Comp<NickNameInSetting>().input_field.text);
+        Game_Host.Command("click InputField#2.onEndEdit nineteen_characters");
         Assert.Equal("UI_Nickname_Hint_Illegal", Tip());
         Assert.Equal("Tom", Game_Data.Ins().Nick_Name);
     }

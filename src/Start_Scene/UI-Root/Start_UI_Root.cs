@@ -23,6 +23,8 @@ public class Start_UI_Root : UI_Root
 
     [SerializeField]
     private Hang_Up_Pop_Mgr hang_up_pop_mgr;
+    [SerializeField]
+    private GameObject achieve_red_dot;
 
     private Stack<Menu_Manager> active_menus;
     [SerializeField]
@@ -78,6 +80,11 @@ public class Start_UI_Root : UI_Root
                 hang_up_pop_mgr.Show_Pop(Produce_Mgr.Ins().Do_Produce());
             }
         }
+    }
+
+    void Update()
+    {
+        achieve_red_dot.SetActive(Achieve_Tip_Mgr.Ins().Achieve_Need_Tip());
     }
 
     public void Show_Menu(Menu_Index index)

@@ -89,12 +89,14 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
-        // The area's extent around the transform's position (an ellipse); zero: a point.
+        // The area's extent around the transform's position (an ellipse), scaled by the object's scale; zero: a point.
         public Vector2 size;
         internal bool Overlaps(Vector2 p, float radius)
         {
             Vector2 d = p - (Vector2)transform.position;
-            float rx = size.x / 2 + radius, ry = size.y / 2 + radius;
+            float sx = 1, sy = 1;
+            for (var t = transform; t != null; t = t.parent) { sx *= t.localScale.x; sy *= t.localScale.y; }
+            float rx = size.x * sx / 2 + radius, ry = size.y * sy / 2 + radius;
             return (d.x * d.x) / (rx * rx) + (d.y * d.y) / (ry * ry) <= 1;
         }
     }
