@@ -39,15 +39,10 @@ public static class Game_Host
         if (m == null && ev != null && ev.GetType().Name.StartsWith("UnityEvent"))
             return ev.GetType().GetMethod("Invoke").Invoke(ev, arg == null ? new object[0] : new object[] { arg });
         if (m == null) throw new ArgumentException("no public " + type + "." + method);
-        object[] args = arg == null ? new object[0] : new[] { Convert_Arg(arg, m.GetParameters()[0].ParameterType) };
+        object[] args = arg == null ? new object[0] : new[] { Convert.ChangeType(arg, m.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) };
         return m.Invoke(c, args);
     }
 
-    static object Convert_Arg(string arg, Type t)
-    {
-        if (t.IsEnum) return Enum.Parse(t, arg);
-        return Convert.ChangeType(arg, t, CultureInfo.InvariantCulture);
-    }
 
     // show: the active scene's name, then each active Text as path: text.
     public static string Show()

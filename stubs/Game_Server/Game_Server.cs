@@ -70,12 +70,6 @@ public class Game_Server
         return s;
     }
 
-    public void Stop()
-    {
-        http.Close();
-        udp.Close();
-    }
-
     static DateTime Week_Of(DateTime t) => t.Date.AddDays(-(((int)t.DayOfWeek + 6) % 7));
 
     async Task Serve_Http()

@@ -46,7 +46,6 @@ public class Start_UI_Root : UI_Root
         {
             mm.gameObject.SetActive(false);
         }
-        float_tip_obj.SetActive(false);
         tutorial_mgr.gameObject.SetActive(false);
         gold_cost_pop_mgr.gameObject.SetActive(false);
         check_pop_mgr.gameObject.SetActive(false);
@@ -97,10 +96,6 @@ public class Start_UI_Root : UI_Root
         if (active_menus.Count > 0)
         {
             active_menus.Peek().Do_Close();
-            if (active_menus.Peek() == mm)
-            {
-                active_menus.Pop();
-            }
         }
         mm.Do_Show();
         active_menus.Push(mm);

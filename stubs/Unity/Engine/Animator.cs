@@ -10,7 +10,7 @@ namespace UnityEngine
     {
         internal sealed class Clip
         {
-            public float length; public bool loop; public string next, state;
+            public float length; public bool loop;
             public List<(float time, string function, object arg)> events = new List<(float, string, object)>();
         }
         static Dictionary<string, Clip> table;
@@ -43,8 +43,6 @@ namespace UnityEngine
                 {
                     case "length": c.length = p.Value.GetSingle(); break;
                     case "loop": c.loop = p.Value.GetBoolean(); break;
-                    case "next": c.next = p.Value.GetString(); break;
-                    case "state": c.state = p.Value.GetString(); break;
                     case "events":
                         foreach (var v in p.Value.EnumerateArray())
                         {
@@ -71,8 +69,9 @@ namespace UnityEngine
             t = clip == null ? 0 : normalizedTime * clip.length;
             ev = clip == null ? 0 : clip.events.Count(e => e.time < t);
         }
-        public void SetTrigger(string name) { var s = Lookup("Trigger:" + name)?.state; if (s != null) Play(s); }
-        public void SetBool(string name, bool value) { var s = Lookup("Bool:" + name + "=" + (value ? "true" : "false"))?.state; if (s != null) Play(s); }
+        // No clip table has transitions: parameters change nothing.
+        public void SetTrigger(string name) { }
+        public void SetBool(string name, bool value) { }
 
         void Update()
         {
@@ -88,7 +87,6 @@ namespace UnityEngine
                 }
                 if (t < c.length) return;
                 if (c.loop && c.length > 0) { t -= c.length; ev = 0; }
-                else if (c.next != null) { float rest = t - c.length; Play(c.next); t = rest; }
                 else { clip = null; return; }
             }
         }

@@ -8,19 +8,13 @@ namespace UnityEngine
 {
     public class TextAsset : Object
     {
-        public TextAsset() { }
-        public TextAsset(string text) { bytes = Encoding.UTF8.GetBytes(text); }
         public byte[] bytes { get; internal set; } = new byte[0];
         public string text => Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF');
         public override string ToString() => text;
     }
 
     public class Texture : Object { public int width, height; }
-    public class Texture2D : Texture
-    {
-        public Texture2D() { }
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
-    }
+    public class Texture2D : Texture { }
     public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf, Default = 7 }
     public class RenderTexture : Texture
     {
@@ -35,19 +29,14 @@ namespace UnityEngine
         public Rect rect { get; private set; }
         public Rect textureRect => rect;
         public Texture2D texture { get; private set; }
-        public Vector2 pivot { get; private set; }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-            => new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture?.name ?? "" };
+            => new Sprite { texture = texture, rect = rect, name = texture?.name ?? "" };
     }
 
     public class Material : Object
     {
-        readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-        readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
-        public void SetColor(string name, Color value) => colors[name] = value;
-        public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : Color.clear;
-        public void SetTexture(string name, Texture value) => textures[name] = value;
-        public Texture GetTexture(string name) => textures.TryGetValue(name, out var t) ? t : null;
+        public void SetColor(string name, Color value) { }
+        public void SetTexture(string name, Texture value) { }
     }
 
     public class Renderer : Component
@@ -60,12 +49,12 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
+        public bool flipX;
     }
 
     public class Camera : Behaviour { public RenderTexture targetTexture; }
 
-    public class AudioClip : Object { public float length; }
+    public class AudioClip : Object { }
     public class AudioListener : Behaviour { }
     public class AudioSource : Behaviour
     {

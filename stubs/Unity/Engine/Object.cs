@@ -80,18 +80,11 @@ namespace UnityEngine
         }
         public T GetComponentInChildren<T>() => transform.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => transform.GetComponentsInChildren<T>();
-        // By name among active objects, or by a path "a/b" from a root.
+        // By name among active objects.
         public static GameObject Find(string name)
         {
-            var parts = name.TrimStart('/').Split('/');
             foreach (var go in E.objects.ToArray())
-            {
-                if (!go.Live || go.destroyed || go._name != parts[parts.Length - 1]) continue;
-                var t = go.transform;
-                bool ok = true;
-                for (int i = parts.Length - 2; i >= 0 && ok; i--) { t = t.parent; ok = t != null && t.go._name == parts[i]; }
-                if (ok && (!name.StartsWith("/") || t.parent is null)) return go;
-            }
+                if (go.Live && go._name == name) return go;
             return null;
         }
     }

@@ -40,7 +40,6 @@ namespace UnityEngine
             _parent.kids.Remove(this);
             _parent.kids.Insert(System.Math.Clamp(index, 0, _parent.kids.Count), this);
         }
-        public int GetSiblingIndex() => _parent is null ? 0 : _parent.kids.IndexOf(this);
         internal Transform Root() => _parent is null ? this : _parent.Root();
         // Self first, then children depth first; active ones first, then inactive ones.
         public new T GetComponentInChildren<T>() => Find_In_Children<T>(true) ?? Find_In_Children<T>(false);

@@ -8,21 +8,15 @@ namespace UnityEngine.Networking
 {
     public class DownloadHandler { public string text { get; internal set; } }
 
-    public class UnityWebRequestAsyncOperation : AsyncOperation
-    {
-        public UnityWebRequest webRequest { get; internal set; }
-    }
+    public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
     public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         HttpRequestMessage msg;
-        UnityWebRequestAsyncOperation op;
         public DownloadHandler downloadHandler { get; } = new DownloadHandler();
-        public bool isDone => op != null && op.isDone;
         public bool isNetworkError { get; private set; }
         public bool isHttpError => responseCode >= 400;
-        public string error { get; private set; }
         public long responseCode { get; private set; }
 
         public static UnityWebRequest Get(string url) => new UnityWebRequest { msg = new HttpRequestMessage(HttpMethod.Get, url) };
@@ -31,15 +25,14 @@ namespace UnityEngine.Networking
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            op = new UnityWebRequestAsyncOperation { webRequest = this };
+            var op = new UnityWebRequestAsyncOperation();
             try
             {
                 using var res = client.Send(msg);
                 responseCode = (long)res.StatusCode;
                 downloadHandler.text = res.Content.ReadAsStringAsync().Result;
-                if (responseCode >= 400) error = "HTTP/1.1 " + responseCode + " " + res.ReasonPhrase;
             }
-            catch (Exception e) { isNetworkError = true; error = e.Message; }
+            catch (Exception) { isNetworkError = true; }
             op.done = true;
             return op;
         }

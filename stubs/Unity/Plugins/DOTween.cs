@@ -141,16 +141,14 @@ namespace DG.Tweening
         public static Tweener DOScale(this Transform t, float endValue, float duration) =>
             t.DOScale(new Vector3(endValue, endValue, endValue), duration);
 
-        // Fast takes the shorter way round on each axis; FastBeyond360 goes the whole way written.
-        public static Tweener DOLocalRotate(this Transform t, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast) =>
+        // Every call passes FastBeyond360: the whole way written.
+        public static Tweener DOLocalRotate(this Transform t, Vector3 endValue, float duration, RotateMode mode) =>
             DOTween.Add(t, duration, () =>
             {
                 var s = t.localEulerAngles;
                 var d = endValue - s;
-                if (mode == RotateMode.Fast) d = new Vector3(Short(d.x), Short(d.y), Short(d.z));
                 return p => t.localEulerAngles = p >= 1 ? endValue : s + d * p;
             });
-        static float Short(float a) { a %= 360; return a > 180 ? a - 360 : a < -180 ? a + 360 : a; }
 
         // Jumps numJumps times up to jumpPower on the way to the end point.
         public static Tweener DOJump(this Transform t, Vector3 endValue, float jumpPower, int numJumps, float duration, bool snapping = false) =>
