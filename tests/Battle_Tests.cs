@@ -1,7 +1,6 @@
 // Issue 10: a normal stage, entered from the start scene's stage select and prepare menu, to victory or failure.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -23,9 +22,6 @@ public class Battle_Tests
         Save_Load_Manager.Ins().Save_Game();
         return prefs;
     }
-
-    static Game_Data Stored(string prefs) => Newtonsoft.Json.JsonConvert.DeserializeObject<Game_Data>(
-        System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(prefs))["Save"]);
 
     // Boot, stage select, the stage's prepare menu (and the handlers given), Start_Game.
     static void Enter(string stage, string prefs = null, params string[] clicks)
@@ -49,14 +45,8 @@ public class Battle_Tests
     static T Open<T>() => Stubs.Engine.Active_Components().OfType<T>().SingleOrDefault();
     static bool Active(object o, string field) => Scenes.Get<GameObject>(o, field).activeInHierarchy;
 
-    // A tap at a point of the canvas, whose origin is the screen's centre.
-    static void Tap(Vector3 at)
-    {
-        Input.mousePosition = at + new Vector3(320, 568, 0);
-        Click("Game_Manager.Do_Skill", "0");
-    }
-
-    static void Tap(Mosquito m) => Tap(m.transform.localPosition);
+    static void Tap(Vector3 at) => Boot.Tap(at);
+    static void Tap(Mosquito m) => Boot.Tap(m.transform.localPosition);
     static string Blood => Shown("Game_UI_Root/blood");
 
     // Every 0.1 s, taps the nearest mosquito of those chosen (none: just waits), until done.
@@ -142,7 +132,7 @@ public class Battle_Tests
         Click("Victory_Stage.Close");
         Run(0.5f);
         Assert.NotNull(Open<Stage_Select_Mgr>());
-        Game_Data saved = Stored(prefs);
+        Game_Data saved = Boot.Saved(prefs);
         Assert.Equal(300 + gold, saved.Gold);
         Assert.True(saved.Stage_Lock["2"].Unlock_Normal && saved.Stage_Lock["1"].Unlock_Double_Amount && !saved.Stage_Lock["3"].Unlock_Normal);
         Assert.Equal(0, saved.Achieve_Stage["1"]);
@@ -174,7 +164,7 @@ public class Battle_Tests
         Click("Failure_Stage.Close");
         Run(0.5f);
         Assert.NotNull(Open<Stage_Select_Mgr>());
-        Game_Data saved = Stored(prefs);
+        Game_Data saved = Boot.Saved(prefs);
         Assert.True(saved.Gold == 300 + gold && !saved.Stage_Lock["2"].Unlock_Normal);
         No_Errors();
     }

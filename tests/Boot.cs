@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Linq;
 using System.Reflection;
+using Newtonsoft.Json;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -24,6 +25,13 @@ public static class Boot
         return "127.0.0.1:" + port;
     }
 
+    // The server stand-in that Server(true) starts.
+    public static Game_Server Running_Server()
+    {
+        Server(true);
+        return server;
+    }
+
     static int Free_Port()
     {
         var l = new TcpListener(IPAddress.Loopback, 0);
@@ -31,6 +39,12 @@ public static class Boot
         int p = ((IPEndPoint)l.LocalEndpoint).Port;
         l.Stop();
         return p;
+    }
+
+    // The game as the prefs file holds it.
+    public static Game_Data Saved(string prefs)
+    {
+        return JsonConvert.DeserializeObject<Game_Data>(JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(prefs))["Save"]);
     }
 
     public static string New_Prefs()
@@ -58,7 +72,6 @@ public static class Boot
     {
         Stubs.Engine.Reset();
         Fresh_Statics();
-        Stubs.Engine.Data_Path = typeof(Boot).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "Assets").Value;
         Game_Host.Boot(Server(server_up), prefs ?? New_Prefs());
         Stubs.Engine.Run(0.5f);
     }
@@ -72,12 +85,17 @@ public static class Boot
         Assert.Equal("start", SceneManager.GetActiveScene().name);
     }
 
-    // Taps the nearest mosquito, as the hand does where the player touches.
+    // A tap of the hand at a point of the canvas, whose origin is the screen's centre.
+    public static void Tap(UnityEngine.Vector3 at)
+    {
+        UnityEngine.Input.mousePosition = at + new UnityEngine.Vector3(320, 568, 0);
+        Game_Host.Click("Game_Manager.Do_Skill", "0");
+    }
+
+    // Taps the nearest mosquito.
     public static void Tap_Nearest()
     {
         Mosquito m = Game_Manager.Ins().mosquito_list.Where(x => x != null && x.hp > 0).OrderByDescending(x => x.dis).FirstOrDefault();
-        if (m == null) return;
-        UnityEngine.Input.mousePosition = m.transform.localPosition + new UnityEngine.Vector3(320, 568, 0);
-        Game_Manager.Ins().Do_Skill(0);
+        if (m != null) Tap(m.transform.localPosition);
     }
 }

@@ -43,7 +43,7 @@ public class Cover_Tests
     }
 
     [Fact]
-    public void Enter_Plays_The_Slap_And_Loads_The_Start_Scene()
+    public void Entering_Opens_The_Start_Scene_On_The_Login_Route()
     {
         Boot.Start();
         Assert.Equal(0, Game_Manager.Auto_Enter_ID);

@@ -2,9 +2,7 @@
 // waves, reinforcements, death and revive, the record.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -128,8 +126,8 @@ public class Endless_Tests
     public void Apply_Adds_To_The_Same_Item_And_Asks_Which_To_Drop_When_The_Slots_Are_Full()
     {
         Enter();
-        string first = Offered[0].Index;
-        Take(0);
+        string first = Offered.First(s => s.Index != "Vacuum_Cleaner").Index;
+        Take(Offered.FindIndex(s => s.Index == first));
         // The next reinforcements (as between waves), refreshed by ads until they offer what is wanted.
         void Next(Func<Rule.Skill_Data, bool> want)
         {
@@ -144,7 +142,8 @@ public class Endless_Tests
         }
         Next(s => s.Index == first);
         Assert.Equal(new[] { first + ":40", "", "", "" }, Slots);
-        for (int n = 2; n <= 4; n++) Next(s => !Slots.Any(x => x.StartsWith(s.Index + ":")));
+        // Slot 2: a vacuum cleaner, never used before it is dropped.
+        for (int n = 2; n <= 4; n++) Next(s => n == 2 ? s.Index == "Vacuum_Cleaner" : !Slots.Any(x => x.StartsWith(s.Index + ":")));
         Assert.All(Slots.Skip(1), s => Assert.EndsWith(":20", s));
         string[] full = Slots;
 
@@ -234,7 +233,7 @@ public class Endless_Tests
         Assert.Equal(Gm.game_timer, g.Record_Time);
         Assert.Equal(1, g.Record_Wave);
         int score = g.Highest_Score;
-        Assert.Equal(score, (int)Saved(prefs)["Highest_Score"]);
+        Assert.Equal(score, Boot.Saved(prefs).Highest_Score);
 
         Game_Host.Click("Failure_Stage.Close");
         E.Run(2f);
@@ -242,8 +241,7 @@ public class Endless_Tests
         Assert.Equal(3, Game_Manager.Auto_Enter_ID);
         Assert.True(Active("RankingListManagerScript"));
         Assert.Contains("float_tip_txt: UI_Ranking_Error_Pop_Success", Game_Host.Show());
-        var server = (Game_Server)typeof(Boot).GetField("server", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-        Assert.Equal(score, server.Players[SystemInfo.deviceUniqueIdentifier].Score);
+        Assert.Equal(score, Boot.Running_Server().Players[SystemInfo.deviceUniqueIdentifier].Score);
 
         Game_Host.Click("Start_UI_Root.Close_Menu");
         Game_Host.Click("Start_UI_Root.character_select");
@@ -263,10 +261,5 @@ public class Endless_Tests
         Assert.False(Active("record_obj"));
         Assert.Equal(1000000, Game_Data.Ins().Highest_Score);
         Assert.Equal(7, Game_Data.Ins().Record_Wave);
-    }
-
-    static JObject Saved(string prefs)
-    {
-        return JObject.Parse((string)JObject.Parse(File.ReadAllText(prefs))["Save"]);
     }
 }

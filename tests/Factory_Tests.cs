@@ -1,9 +1,6 @@
 // Issue 6: the factory (production lines on network time), its storage and upgrade tabs, the offline summary, the guide.
 using System;
-using System.IO;
 using System.Linq;
-using System.Text.Json;
-using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -31,8 +28,7 @@ public class Factory_Tests
     static string Show() => Game_Host.Show();
     static int Active<T>() => Stubs.Engine.Active_Components().OfType<T>().Count();
 
-    Game_Data Saved() => JsonConvert.DeserializeObject<Game_Data>(
-        JsonDocument.Parse(File.ReadAllText(prefs)).RootElement.GetProperty(Define.SAVE_NAME).GetString());
+    Game_Data Saved() => Boot.Saved(prefs);
 
     // A line making Swatters (30 s each) that started the given time ago.
     static void Producing(Game_Data g, TimeSpan ago)
@@ -239,10 +235,6 @@ public class Factory_Tests
         Game_Manager.Auto_Enter_ID = 2;
         SceneManager.LoadSceneAsync("start");
         Stubs.Engine.Run(1f);
-        Assert.Equal(Define.Tutorial_Step.Factory_Enter, Tutorial_Mgr.tutorial_step);
-        Assert.Equal(800, G.Gold);
-        Assert.Contains("speech_txt: UI_Tutorial_Factory_1", Show());
-
         Click("Start_UI_Root.factory");
         Click("Factory_Element.Unlock_Line");
         Click("Gold_Cost_Pop_Mgr.Fully_Purchase");

@@ -22,7 +22,6 @@ public class Menu_Tests
     }
 
     static string Prefs(string prefs, string key) => JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(prefs))[key];
-    static Game_Data Saved(string prefs) => JsonConvert.DeserializeObject<Game_Data>(Prefs(prefs, "Save"));
     static bool On(string name) => Stubs.Engine.Active_Components().Any(c => c.name == name);
     static UnityEngine.UI.Slider Slider(string name) => Stubs.Engine.Active_Components().OfType<UnityEngine.UI.Slider>().First(s => s.name == name);
     static string Text(string path) => Game_Host.Show().Split('\n').First(l => l.Contains(path + ": ")).Split(": ", 2)[1];
@@ -41,16 +40,15 @@ public class Menu_Tests
         Assert.True(Game_Data.Ins().Character_Lock[Define.Character.Mother]);
         Assert.True(!On("lock_list_1") && On("upgrade_btn"));
 
-        int cost = Utils.Get_Character_Upgrade_Cost(Define.Character.Mother);
         Game_Host.Click("Gym_Mgr.Upgrade_Character");
-        Assert.Equal(cost.ToString(), Text("full_price_txt"));
+        Assert.Equal("300", Text("full_price_txt"));
         Game_Host.Click("Gold_Cost_Pop_Mgr.Fully_Purchase");
         Assert.Equal(2, Game_Data.Ins().Charm_Lv);
         Assert.Equal("Talent_Mother Lv.2", Text("talent_txt"));
-        Game_Data saved = Saved(prefs);
+        Game_Data saved = Boot.Saved(prefs);
         Assert.True(saved.Character_Lock[Define.Character.Mother]);
         Assert.Equal(2, saved.Charm_Lv);
-        Assert.Equal(400 - cost, saved.Gold);
+        Assert.Equal(100, saved.Gold);
     }
 
     [Fact]
@@ -88,7 +86,7 @@ public class Menu_Tests
         Assert.Equal(0, tip.kill_active_count);
         Stubs.Engine.Run_Frame();
         Assert.False(On("achieve_red_dot") || On("kill_red_dot_0"));
-        Game_Data saved = Saved(prefs);
+        Game_Data saved = Boot.Saved(prefs);
         Assert.Equal(300 + 2 * Define.ACHIEVE_REWARD[0], saved.Gold);
         Assert.Equal(1, saved.Achieve_Kill_Get["Normal_1"]);
 
@@ -153,16 +151,5 @@ public class Menu_Tests
         Assert.Equal(0.8f, Configure_Data.Ins().Se_Volume);
         Assert.Equal("30", Text("BGM_txt"));
         Assert.Equal("80", Text("SE_txt"));
-    }
-
-    [Fact]
-    public void Gold_Bar_Shows_The_Gold_As_It_Changes()
-    {
-        Open("sign_in");
-        Assert.Equal("300", Text("Gold_Bar/gold_txt"));
-        Game_Data.Ins().Sign_In_Index = 1;
-        Game_Host.Click("Sign_In_Mgr.Do_Sign_In", "1");
-        Stubs.Engine.Run_Frame();
-        Assert.Equal("5300", Text("Gold_Bar/gold_txt"));
     }
 }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -13,8 +12,7 @@ public class Ranking_Tests
     // The server stand-in with no players and no Hall-of-Fame rooms.
     static Game_Server Server()
     {
-        Boot.Server(true);
-        var s = (Game_Server)typeof(Boot).GetField("server", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        var s = Boot.Running_Server();
         lock (s.Players) { s.Players.Clear(); s.Rooms.Clear(); }
         return s;
     }

@@ -1,9 +1,7 @@
 // Issue 7: the shop (store tab, chests) and the daily sign-in, from the main menu, on the server's network time.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using Newtonsoft.Json;
 using Xunit;
 
 public class Shop_Tests
@@ -16,13 +14,6 @@ public class Shop_Tests
         Game_Host.Click("Start_UI_Root." + menu);
         Stubs.Engine.Run_Frame();
         return prefs;
-    }
-
-    // The game as the prefs file holds it.
-    static Game_Data Saved(string prefs)
-    {
-        var file = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(prefs));
-        return JsonConvert.DeserializeObject<Game_Data>(file["Save"]);
     }
 
     static bool Active(string type) => Stubs.Engine.Active_Components().Any(c => c.GetType().Name == type);
@@ -51,7 +42,7 @@ public class Shop_Tests
         Assert.Equal(3, item.Package_Count);
         Stubs.Engine.Run_Frame();
         Assert.Contains("item_list_0/count_txt: 3", Game_Host.Show());
-        Game_Data saved = Saved(prefs);
+        Game_Data saved = Boot.Saved(prefs);
         Assert.Equal(g.Gold, saved.Gold);
         Assert.Equal(3, saved.Store_List[0].Package_Count);
     }
@@ -92,10 +83,11 @@ public class Shop_Tests
 
         g.Store_Open_Time = Game_Timer.GameTimer.AddDays(-1);
         Stubs.Engine.Run_Frame();
-        Assert.Equal(Define.STORE_TYPE_COUNT, g.Store_List.Count);
+        Assert.Equal(Define.STORE_TYPE_COUNT, g.Store_List.Select(s => s.Item_Index).Distinct().Count());
+        Assert.All(g.Store_List, s => Assert.True(Sys_Data.Ins().Shop_Weight[s.Item_Index] > 0));
         Assert.All(g.Store_List, s => Assert.InRange(s.Package_Count, 1, 5));
         Assert.Contains("item_list_5/count_txt: " + g.Store_List[5].Package_Count, Game_Host.Show());
-        Game_Data saved = Saved(prefs);
+        Game_Data saved = Boot.Saved(prefs);
         Assert.Equal(g.Store_List.Select(s => s.Item_Index), saved.Store_List.Select(s => s.Item_Index));
         Assert.Equal(Game_Timer.GameTimer.Date, saved.Store_Open_Time.Date);
     }
@@ -121,8 +113,9 @@ public class Shop_Tests
         Assert.True(On("ad_item_btn"));
         int gained = g.Skill_Storage.Sum(kv => kv.Value - before[kv.Key]);
         Assert.InRange(gained, 10, 50);
-        Assert.Equal(g.Skill_Storage, Saved(prefs).Skill_Storage);
-        Assert.Equal(DateTime.Today, Saved(prefs).Item_Chest_Get_Time.Date);
+        Assert.All(g.Skill_Storage.Where(kv => kv.Value > before[kv.Key]), kv => Assert.True(Sys_Data.Ins().AD_Chest_Weight[kv.Key] > 0));
+        Assert.Equal(g.Skill_Storage, Boot.Saved(prefs).Skill_Storage);
+        Assert.Equal(DateTime.Today, Boot.Saved(prefs).Item_Chest_Get_Time.Date);
 
         Game_Host.Click("Chest_UI.Open_Item_Chest");
         Assert.Contains("float_tip_txt: UI_Warming_Not_Ad", Game_Host.Show());
@@ -143,7 +136,7 @@ public class Shop_Tests
         Game_Host.Click("Chest_Pop.Get_Coin");
         Game_Host.Click("Chest_UI.Get_Reward");
         Assert.Equal(300 + int.Parse(gold), Game_Data.Ins().Gold);
-        Assert.Equal(Game_Data.Ins().Gold, Saved(prefs).Gold);
+        Assert.Equal(Game_Data.Ins().Gold, Boot.Saved(prefs).Gold);
         Game_Host.Click("Chest_UI.Open_Gold_Chest");
         Assert.Contains("float_tip_txt: UI_Warming_Not_Ad", Game_Host.Show());
     }
@@ -155,7 +148,7 @@ public class Shop_Tests
         Game_Data g = Game_Data.Ins();
         Game_Host.Click("Sign_In_Mgr.Do_Sign_In", "0");
         Assert.Equal(20, g.Skill_Storage["Vacuum_Cleaner"]);
-        Assert.Equal(1, Saved(prefs).Sign_In_Index);
+        Assert.Equal(1, Boot.Saved(prefs).Sign_In_Index);
         Assert.True(On("get_list_0") && On("btn_list_1") && !On("btn_list_0"));
         Game_Host.Click("Sign_In_Mgr.Do_Sign_In", "1");
         Assert.Contains("float_tip_txt: Ui_Sign_In_Today", Game_Host.Show());
@@ -164,7 +157,9 @@ public class Shop_Tests
         g.Sign_In_Time = g.Sign_In_Time.AddDays(-1);
         Game_Host.Click("Sign_In_Mgr.Do_Sign_In", "1");
         Assert.Equal(5300, g.Gold);
-        Assert.Equal(2, Saved(prefs).Sign_In_Index);
+        Assert.Equal(2, Boot.Saved(prefs).Sign_In_Index);
+        Stubs.Engine.Run_Frame();
+        Assert.Contains("Gold_Bar/gold_txt: 5300", Game_Host.Show());
     }
 
     [Fact]

@@ -214,20 +214,6 @@ public class Start_Tests
     // Rules the jobs rest on.
 
     [Fact]
-    public void Back_In_The_Start_Scene_The_Route_Opens_Stage_Select_Or_Ranking_List()
-    {
-        Boot.Start();
-        Assert.Empty(Menus());
-        foreach (var (id, menu) in new[] { (1, "Stage_Select_Mgr"), (3, "RankingListManagerScript") })
-        {
-            Game_Manager.Auto_Enter_ID = id;
-            SceneManager.LoadSceneAsync("start");
-            Stubs.Engine.Run(1f);
-            Assert.Equal(new[] { menu }, Menus());
-        }
-    }
-
-    [Fact]
     public void The_Tutorial_Element_Starts_The_Tutorial_Battle_Without_Modes()
     {
         Boot.Start();

@@ -1,9 +1,7 @@
 // Issue 13: the battle tutorial from the start (cover, enter, stage select, Tutorial), its panels and
 // buttons, and its end.
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -90,7 +88,7 @@ public class Tutorial_Tests
         Assert.False(Game_Data.Ins().Stage_Lock["1"].Unlock_Normal);
         Finish();
         Assert.True(Game_Data.Ins().Stage_Lock["1"].Unlock_Normal);
-        Assert.True((bool)JObject.Parse((string)JObject.Parse(File.ReadAllText(prefs))["Save"])["Stage_Lock"]["1"]["Unlock_Normal"]);
+        Assert.True(Boot.Saved(prefs).Stage_Lock["1"].Unlock_Normal);
         Assert.Equal(2, Game_Manager.Auto_Enter_ID);
         Assert.Equal(Step.Factory_Enter, Tutorial_Mgr.tutorial_step);
         Assert.Contains("speech_txt: UI_Tutorial_Factory_1", Game_Host.Show());
