@@ -54,8 +54,7 @@ public class Battle_Tests
     {
         for (float t = 0; t < seconds && !done(); t += 0.1f)
         {
-            var m = Alive.Where(which ?? (x => true)).OrderByDescending(x => x.dis).FirstOrDefault();
-            if (m != null && !GM.is_game_end) Tap(m);
+            if (!GM.is_game_end) Boot.Tap_Nearest(which);
             Run(0.1f);
         }
         Assert.True(done());

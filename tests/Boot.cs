@@ -92,10 +92,10 @@ public static class Boot
         Game_Host.Click("Game_Manager.Do_Skill", "0");
     }
 
-    // Taps the nearest mosquito.
-    public static void Tap_Nearest()
+    // Taps the nearest mosquito (of those chosen).
+    public static void Tap_Nearest(Func<Mosquito, bool> which = null)
     {
-        Mosquito m = Game_Manager.Ins().mosquito_list.Where(x => x != null && x.hp > 0).OrderByDescending(x => x.dis).FirstOrDefault();
+        Mosquito m = Game_Manager.Ins().mosquito_list.Where(x => x != null && x.hp > 0 && (which == null || which(x))).OrderByDescending(x => x.dis).FirstOrDefault();
         if (m != null) Tap(m.transform.localPosition);
     }
 }

@@ -17,7 +17,7 @@ namespace DG.Tweening
 
     public delegate void TweenCallback();
     public enum Ease { Linear, OutQuad, OutCubic, OutBounce }
-    public enum RotateMode { Fast, FastBeyond360 }
+    public enum RotateMode { FastBeyond360 }
 
     public class Tween
     {
