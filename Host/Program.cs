@@ -35,14 +35,12 @@ public static class Game_Host
         if (c == null) throw new ArgumentException("no active " + type + (hash >= 0 ? "#" + n : ""));
         MethodInfo m = c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
             .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));
-        object ev = c.GetType().GetField(method)?.GetValue(c);
-        if (m == null && ev != null && ev.GetType().Name.StartsWith("UnityEvent"))
+        if (m == null && c.GetType().GetField(method)?.GetValue(c) is object ev && ev.GetType().Name.StartsWith("UnityEvent"))
             return ev.GetType().GetMethod("Invoke").Invoke(ev, arg == null ? new object[0] : new object[] { arg });
         if (m == null) throw new ArgumentException("no public " + type + "." + method);
         object[] args = arg == null ? new object[0] : new[] { Convert.ChangeType(arg, m.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) };
         return m.Invoke(c, args);
     }
-
 
     // show: the active scene's name, then each active Text as path: text.
     public static string Show()
