@@ -41,11 +41,9 @@ public static class Boot
         return p;
     }
 
-    // The game as the prefs file holds it.
-    public static Game_Data Saved(string prefs)
-    {
-        return JsonConvert.DeserializeObject<Game_Data>(JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(prefs))["Save"]);
-    }
+    // One key of the prefs file; the game as it holds it.
+    public static string Prefs(string prefs, string key) => JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(prefs))[key];
+    public static Game_Data Saved(string prefs) => JsonConvert.DeserializeObject<Game_Data>(Prefs(prefs, "Save"));
 
     public static string New_Prefs()
     {

@@ -1,8 +1,5 @@
 // Issue 8: the gym, achievements, handbook, settings and the gold bar, opened from the main menu.
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
 
@@ -21,7 +18,6 @@ public class Menu_Tests
         return prefs;
     }
 
-    static string Prefs(string prefs, string key) => JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(prefs))[key];
     static bool On(string name) => Stubs.Engine.Active_Components().Any(c => c.name == name);
     static UnityEngine.UI.Slider Slider(string name) => Stubs.Engine.Active_Components().OfType<UnityEngine.UI.Slider>().First(s => s.name == name);
     static string Text(string path) => Game_Host.Show().Split('\n').First(l => l.Contains(path + ": ")).Split(": ", 2)[1];
@@ -145,7 +141,7 @@ public class Menu_Tests
         Assert.Equal(0.3f, bgm.volume);
         Assert.Equal("30", Text("BGM_txt"));
         Game_Host.Click("Start_UI_Root.Close_Menu");
-        Assert.Contains("\"Bgm_Volume\":0.3", Prefs(prefs, "Option"));
+        Assert.Contains("\"Bgm_Volume\":0.3", Boot.Prefs(prefs, "Option"));
 
         Open("setting", null, prefs);
         Assert.Equal(0.8f, Configure_Data.Ins().Se_Volume);
