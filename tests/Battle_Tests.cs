@@ -255,6 +255,7 @@ public class Battle_Tests
     {
         string prefs = Save(g => g.Stage_Lock["4"].Unlock_Normal = true);
         ByteDance.Union.SDK.Test_Give_Ad();
+        ByteDance.Union.SDK.Test_Give_Ad();
         Enter("1", prefs);
         Assert.NotNull(Open<Ad_On_Start>());
         Run(2f);
@@ -266,7 +267,7 @@ public class Battle_Tests
         Tap(m);
         Assert.Equal(m.max_hp - 26, m.hp);
 
-        ByteDance.Union.SDK.Test_Give_Ad();
+        // The next ad, loaded once the first one closed, is still there at the victory.
         Victory_Stage victory = Win();
         int gold = GM.kill_reward / 10;
         Assert.True(Active(victory, "reward_up_obj"));
@@ -297,6 +298,21 @@ public class Battle_Tests
             Assert.Equal(cat ? m.max_hp - 10 : m.max_hp, m.hp);
             Assert.Equal(cat ? null : "Miss", Shown("Float_Miss(Clone)"));
         }
+    }
+
+    [Fact]
+    public void A_Death_Ability_Runs_When_The_Mosquito_Dies()
+    {
+        Enter("1");
+        foreach (string k in new[] { "Normal_1", "Normal_2" })
+        {
+            Sys_Data.Ins().Monster[k].Dead_Ability.Summon_Amount = 1;
+            Sys_Data.Ins().Monster[k].Dead_Ability.Summon_Id = "Normal_2";
+        }
+        Mosquito m = Alive.Single();
+        while (m.hp > 0) Tap(m);
+        Assert.Equal("Normal_2", Alive.Single().mosquito_data.Index);
+        No_Errors();
     }
 
     [Fact]

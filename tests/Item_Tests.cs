@@ -63,6 +63,18 @@ public class Item_Tests
     }
 
     [Fact]
+    public void Firework_Aims_At_The_Centre_Of_The_Mosquito_With_The_Most_Neighbours()
+    {
+        Battle("Firework");
+        var ms = Wait_Mosquitoes(3);
+        ms[0].transform.position = new Vector3(-110, 200, 0);
+        ms[1].transform.position = new Vector3(110, 200, 0);
+        ms[2].transform.position = new Vector3(0, 200, 0);
+        Use(1);
+        Assert.Equal(0, Scenes.Get<Vector3>(GM.skill_list[1], "target_pos").x, 1);
+    }
+
+    [Fact]
     public void Firework_Hits_The_Densest_Spot_When_Its_Effect_Event_Comes()
     {
         Battle("Firework");

@@ -119,6 +119,9 @@ public class Ranking_Tests
         Upload("bob", "Bob", 800);
         Drag(-200, 0);
         Assert.Equal(new[] { "Ann", "Me" }, Rows("name_text"));
+        // The pretended refresh ends under another tab: the top list still refreshes later.
+        Tab("NearListButtonClick");
+        Tab("TopListButtonClick");
         Stubs.Engine.Run(11f);
         Drag(-200, 0);
         Assert.Equal(new[] { "Ann", "Bob", "Me" }, Rows("name_text"));

@@ -264,7 +264,6 @@ public class Game_Manager : MonoBehaviour {
         }
         if (Is_Double_Amount) {
             Amount_factor *= 2f;
-            Create_Factor = 0.5f;
         }
         Camera_Manager.Ins().Set_LightMask(Is_Blind);
         if (Is_Blind) {
@@ -611,9 +610,6 @@ public class Game_Manager : MonoBehaviour {
                 ep.z--;
                 float scale = msq.transform.localScale.x * shield_skill.Effect_Scale;
                 Add_Effect(shield_skill.Is_Break_Dark, ep, new Vector3(0, 0, Random.Range(0, 360)), new Vector3(scale, scale, 1), shield_skill.Effect_Name, shield_skill);
-            }
-            if (shield_skill.Sound_Effect_Name.Length > 0) {
-                Audio_Manager.Ins().play_se(shield_skill.Sound_Effect_Name);
             }
             shield--;
             if (shield <= 0) {

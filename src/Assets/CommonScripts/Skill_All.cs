@@ -9,10 +9,6 @@ public class Skill_All : Skill {
 
         base.Do_Skill();
 
-        if (skill_data.Sound_Effect_Name.Length > 0) {
-            Audio_Manager.Ins().play_se(skill_data.Sound_Effect_Name);
-        }
-
         switch (skill_data.Index) {
             case "Scent_Bag":
                 Particle_Manager.Ins().Show_Scent_Bag();

@@ -22,7 +22,7 @@ public class Skill_Area : Skill {
             count_dic [m2] ++;
         }
         else {
-            total_v2_dic.Add(m2, m2.transform.position);
+            total_v2_dic.Add(m2, m1.transform.position);
             count_dic.Add(m2, 1);
         }
     }
@@ -33,10 +33,6 @@ public class Skill_Area : Skill {
         }
 
         base.Do_Skill();
-
-        if (skill_data.Sound_Effect_Name.Length > 0) {
-            Audio_Manager.Ins().play_se(skill_data.Sound_Effect_Name);
-        }
 
         float r2 = skill_power.Radius * skill_power.Radius;
 

@@ -9,10 +9,6 @@ public class Skill_Point : Skill {
 
         base.Do_Skill();
 
-        if (skill_data.Sound_Effect_Name.Length > 0) {
-            Audio_Manager.Ins().play_se(skill_data.Sound_Effect_Name);
-        }
-
         Mosquito target_mosquito = null;
         float max_dis = 0;
 

@@ -21,6 +21,7 @@ public class Audio_Manager : MonoBehaviour {
 	private List<AudioClip> audio_list;
 	private Dictionary<string, AudioClip> audio_dic;
 	private bool has_vacuum;
+	private bool is_pause;
 	static public Audio_Manager Ins(){
 		return instance;
 	}
@@ -64,7 +65,7 @@ public class Audio_Manager : MonoBehaviour {
 			}
 		}
 		for(int i = active_se_list.Count-1;i>=0;i--){
-			if(!active_se_list[i].isPlaying){
+			if(!is_pause && !active_se_list[i].isPlaying){
 				idle_se_stack.Push(active_se_list[i]);
 				active_se_list.RemoveAt(i);
 			}
@@ -174,6 +175,7 @@ public class Audio_Manager : MonoBehaviour {
 		}
 	}
 	public void Do_Pause(){
+		is_pause = true;
 		has_vacuum = false;
 		if(vacuum_se != null && vacuum_se.isPlaying){
 			has_vacuum = true;
@@ -188,12 +190,13 @@ public class Audio_Manager : MonoBehaviour {
 	}
 
 	public void Resume_Pause(){
+		is_pause = false;
 		if(has_vacuum && vacuum_se != null){
 			vacuum_se.Play();
 		}
 		foreach(AudioSource audio in active_se_list){
 			if(audio !=null){
-				audio.Play();
+				audio.UnPause();
 			}
 		}
 	}

@@ -56,7 +56,7 @@ public class Handbook_Mgr : Menu_Manager
         for (int i = 0; i < list.Count; i++)
         {
             Handbook_Element temp = Instantiate(element_prefab).GetComponent<Handbook_Element>();
-            temp.transform.SetParent(content_trans);
+            temp.transform.SetParent(content_trans, false);
             temp.Set_Mosquito(list[i].Index, i);
             ele_list.Add(list[i].Index, temp);
         }

@@ -17,7 +17,7 @@ public class Hang_Up_Pop_Mgr : MonoBehaviour
         {
             gameObject.SetActive(true);
             TimeSpan time = Game_Timer.GameTimer - Game_Data.Ins().Last_Save_Time;
-            string str = Define.TEXT_COLOR[3] + time.ToString("hh':'mm':'ss") + Define.COLOR_END;
+            string str = Define.TEXT_COLOR[3] + ((int)time.TotalHours).ToString("00") + time.ToString("':'mm':'ss") + Define.COLOR_END;
             des_txt.text = Insert_Value_Utils.Do_Insert_Value_By_Key("UI_Login_Produce_Des", str);
             int count = 0;
             foreach (var pair in produce_list)

@@ -100,13 +100,14 @@ public class ScoreItemGenerScript : MonoBehaviour
                 {
                     //启动一个虚拟的刷新协程以防止用户数据混淆+卖萌
 
-                    ranking_list_refreshing_flag[current_ranking_list_type] = true;
+                    RankingListType fake_type = current_ranking_list_type;
+                    ranking_list_refreshing_flag[fake_type] = true;
 
                     StartCoroutine(WebOperator.WebOperatorFunctions.GetTimeKillerProcedure
                     (() =>
                     {
                         Debug.Log("虚假刷新完成");
-                        ranking_list_refreshing_flag[current_ranking_list_type] = false;
+                        ranking_list_refreshing_flag[fake_type] = false;
 
                         ShowRankingListNoCheck();
                     }));
@@ -124,7 +125,7 @@ public class ScoreItemGenerScript : MonoBehaviour
                 //刷新列表
                 //检查是否需要刷新，如果需要那么这次执行一个刷新列表项(尤其是排名在50以后的地方)的动作
 
-                if (current_ranking_list_type == RankingListType.Hof_List)
+                if (current_ranking_list_type == RankingListType.Hof_List && !ranking_list_refreshing_flag[RankingListType.Hof_List])
                 {
                     int time_count = 0;
 
@@ -174,12 +175,15 @@ public class ScoreItemGenerScript : MonoBehaviour
 
                             ranking_list_refreshing_flag[RankingListType.Hof_List] = false;
 
-                            vertical_items_shower_script.vertical_items_shower.LoadFromItem(
-                                ItemGener,
-                                ranking_list_data_dict_ref[RankingListType.Hof_List],
-                                item_template_array[0],
-                                false //合并而不是覆盖
-                            );
+                            if (current_ranking_list_type == RankingListType.Hof_List)
+                            {
+                                vertical_items_shower_script.vertical_items_shower.LoadFromItem(
+                                    ItemGener,
+                                    ranking_list_data_dict_ref[RankingListType.Hof_List],
+                                    item_template_array[0],
+                                    false //合并而不是覆盖
+                                );
+                            }
                         }
                     ));
 

@@ -37,13 +37,14 @@ public class Csv_Reader
                         }
                         break;
                     case '\r':
+                    case '\n':
                         if (qutoeCount == 0 || qutoeCount == 2)
                         {
                             rows[currentRow].Add(currentField.ToString());
                             currentField = new StringBuilder();
                             rows.Add(new List<string>());
                             currentRow++;
-                            i++;
+                            if (c == '\r' && i + 1 < totalChars && chars[i + 1] == '\n') i++;
                             qutoeCount = 0;
                         }
                         else
@@ -53,7 +54,7 @@ public class Csv_Reader
                         break;
                     case '"':
 
-                        if (i + 1 < totalChars && chars[i + 1] == '"')
+                        if (qutoeCount == 1 && i + 1 < totalChars && chars[i + 1] == '"')
                         {
                             i++;
                             currentField.Append(c);
@@ -68,6 +69,11 @@ public class Csv_Reader
                         break;
                 }
             }
+        }
+
+        if (currentField.Length > 0 || rows[currentRow].Count > 0)
+        {
+            rows[currentRow].Add(currentField.ToString());
         }
 
         if (rows[currentRow].Count == 0)

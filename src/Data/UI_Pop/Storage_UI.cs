@@ -41,7 +41,7 @@ public class Storage_UI : MonoBehaviour
         foreach (var item in list)
         {
             Skill_Element_Package ele = Object.Instantiate(element_prefab).GetComponent<Skill_Element_Package>();
-            ele.transform.SetParent(content_trans);
+            ele.transform.SetParent(content_trans, false);
             ele.Set_Skill(item.Index, this);
             ele_list.Add(ele);
         }

@@ -39,7 +39,7 @@ public class Upgrade_UI : MonoBehaviour
         foreach (var item in list)
         {
             Upgrade_Element ele = Object.Instantiate(element_prefab).GetComponent<Upgrade_Element>();
-            ele.transform.SetParent(content_trans);
+            ele.transform.SetParent(content_trans, false);
             ele.Set_Skill(item.Index, this);
             ele_list.Add(item.Index, ele);
         }

@@ -189,7 +189,7 @@ public class Factory_Element : MonoBehaviour
             System.TimeSpan span = line.Start_Produce_Time + delta_span - Game_Timer.GameTimer;
 
             timer_txt.text = span.ToString("mm':'ss");
-            timer_img.fillAmount = 1f - (float)span.TotalSeconds / (float)skill.Cost*1.25f;
+            timer_img.fillAmount = 1f - (float)span.TotalSeconds / (float)skill.Cost * (Game_Data.Ins().Is_Factory_Efficiency_Up ? 1.25f : 1f);
         }
         // 时间错误
         else

@@ -327,7 +327,7 @@ public class Factory_Mgr : Menu_Manager
 
         item_obj.GetComponent<Item_UI>().Init(item_key, count);
 
-        item_trans.SetParent(item_container);
+        item_trans.SetParent(item_container, false);
         item_trans.position = from_trans.position;
 
         item_trans.DOMove(package_trans.position, 0.5f, false).OnComplete(

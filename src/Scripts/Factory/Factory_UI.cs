@@ -56,7 +56,7 @@ public class Factory_UI : MonoBehaviour
         for (int i=0;i<6;i++)
         {
             var ele = Instantiate(element_prefab).GetComponent<Factory_Element>();
-            ele.transform.SetParent(content_trans);
+            ele.transform.SetParent(content_trans, false);
             ele.Init(i);
 
             ele_list.Add(ele);

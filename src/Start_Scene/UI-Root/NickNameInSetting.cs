@@ -13,7 +13,7 @@ public class NickNameInSetting : MonoBehaviour
         input_field.onEndEdit.AddListener((string text) =>
         {
             input_field.text = SensitiveFilter.uniq.Filter(text);
-            if (string.IsNullOrEmpty(text))
+            if (string.IsNullOrEmpty(input_field.text))
             {
                 Start_UI_Root.Ins().Show_Float_Tip(LocalizationManager.GetTermTranslation("UI_Nickname_Hint_Sugg_Not_Empty"));
                 input_field.text = Game_Data.Ins().Nick_Name;
@@ -25,7 +25,7 @@ public class NickNameInSetting : MonoBehaviour
             }
             else
             {
-                Game_Data.Ins().Nick_Name = text;
+                Game_Data.Ins().Nick_Name = input_field.text;
                 Save_Load_Manager.Ins().Save_Game();
             }
             Game_Data.Ins().Register_Data_Changed = true;

@@ -61,7 +61,7 @@ public class Skill_Btn : MonoBehaviour
         {
             cover.fillAmount = 0;
         }
-        amount_txt.text = Game_Data.Ins().Skill_Storage[skill_key].ToString ();
+        amount_txt.text = skill.equip_count.ToString ();
 
         // 设置图片
         rank.sprite = Texture_Manager.Ins().Skill_Rank [0];

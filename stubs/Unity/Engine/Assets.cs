@@ -65,8 +65,10 @@ namespace UnityEngine
         public void Play() => isPlaying = true;
         public void PlayDelayed(float delay) => isPlaying = true;
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
-        public void Stop() { isPlaying = false; time = 0; }
-        public void Pause() => isPlaying = false;
+        bool paused;
+        public void Stop() { isPlaying = paused = false; time = 0; }
+        public void Pause() { paused = isPlaying; isPlaying = false; }
+        public void UnPause() { isPlaying |= paused; paused = false; }
     }
 
     public class ParticleSystem : Component

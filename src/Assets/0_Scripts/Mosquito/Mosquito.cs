@@ -695,7 +695,7 @@ public class Mosquito : MonoBehaviour
       if (hung_timer < 0)
       {
         hung_timer = 0;
-        hung_dis = 100 - mosquito_data.Attack_Delay * close_speed / 2;
+        hung_dis = dis - mosquito_data.Attack_Delay * close_speed / 2;
       }
     }
   }
@@ -889,7 +889,7 @@ public class Mosquito : MonoBehaviour
     }
 
     // 已死亡
-    if (hp <= 0)
+    if (hp <= 0 && ability != mosquito_data.Dead_Ability)
     {
       return;
     }
@@ -980,7 +980,7 @@ public class Mosquito : MonoBehaviour
         new_m.dis = dis;
         new_m.transform.position = transform.position;
         new_m.transform.localScale = transform.localScale;
-        new_m.hp = hp / 3;
+        new_m.hp = (hp > 0 ? hp : max_hp) / 3;
         new_m.max_hp = max_hp / 3;
         new_m.is_boss = is_boss;
         new_m.has_fury = has_fury;

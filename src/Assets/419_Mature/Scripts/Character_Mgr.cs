@@ -239,7 +239,7 @@ public class Character_Select_Mgr : Menu_Manager
 		for (int i = 0; i < cha_list.Length; i++)
 		{
 			Character_Element cha_ele = GameObject.Instantiate<GameObject>(element_prefab).GetComponent<Character_Element>();
-			cha_ele.transform.SetParent(content_trans);
+			cha_ele.transform.SetParent(content_trans, false);
 			element_list.Add(cha_ele);
 			cha_ele.Init(cha_list[i]);
 		}

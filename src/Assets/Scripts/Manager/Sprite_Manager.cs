@@ -49,8 +49,8 @@ public class Sprite_Manager : MonoBehaviour
         Texture2D collection_texture = t_atlas.texture;
         Rect collection_rect = t_atlas.textureRect;
         Vector2 icon_size_with_space = icon_size + t_space;
-        int row = Mathf.RoundToInt(t_atlas.rect.height / icon_size.y);
-        int col = Mathf.RoundToInt(t_atlas.rect.width / icon_size.x);
+        int row = Mathf.RoundToInt(t_atlas.rect.height / icon_size_with_space.y);
+        int col = Mathf.RoundToInt(t_atlas.rect.width / icon_size_with_space.x);
         int count = 0;
         for (int y = 0; y < row; y++)
         {

@@ -53,8 +53,6 @@ public class Pangle_Mgr : MonoBehaviour
     //全屏广告的结束回调
     public void FullScreen_Ad_End(bool is_success)
     {
-        //预加载
-        LoadRewardAd();
         if (callback != null)
         {
             callback(is_success);
@@ -147,6 +145,9 @@ public class Pangle_Mgr : MonoBehaviour
             Debug.Log("rewardVideoAd close");
             mgr.rewardAd = null;
             mgr.has_ad = false;
+            mgr.FullScreen_Ad_End(false);
+            //预加载
+            mgr.LoadRewardAd();
         }
 
         public void OnVideoComplete()

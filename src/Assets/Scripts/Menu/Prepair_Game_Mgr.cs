@@ -77,7 +77,7 @@ public class Prepair_Game_Mgr : Menu_Manager
         foreach (var item in ele_list)
         {
             Skill_Element ele = Object.Instantiate(element_prefab).GetComponent<Skill_Element>();
-            ele.transform.SetParent(content_trans);
+            ele.transform.SetParent(content_trans, false);
             ele.Set_Skill(item.Index);
             storage_list.Add(item.Index, ele);
         }

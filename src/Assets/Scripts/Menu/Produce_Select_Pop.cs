@@ -30,7 +30,7 @@ public class Produce_Select_Pop : Shop_Pop
         foreach (var item in skill_list)
         {
             Produce_Select_Element ele = Instantiate(element_prefab).GetComponent<Produce_Select_Element>();
-            ele.transform.SetParent(content_trans);
+            ele.transform.SetParent(content_trans, false);
             ele.Init(item.Index);
             ele_list.Add(ele);
         }

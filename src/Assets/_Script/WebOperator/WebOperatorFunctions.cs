@@ -20,11 +20,14 @@ namespace WebOperator
 
         private static IEnumerator Send(UnityWebRequest req, Action<UnityWebRequest> err, Action<UnityWebRequest> ok)
         {
-            yield return req.SendWebRequest();
-            if (req.isNetworkError || req.isHttpError)
-                err(req);
-            else
-                ok(req);
+            using (req)
+            {
+                yield return req.SendWebRequest();
+                if (req.isNetworkError || req.isHttpError)
+                    err(req);
+                else
+                    ok(req);
+            }
         }
 
         private static IEnumerator Get<T>(string path, Action<UnityWebRequest> err, Action<T> ok)

@@ -34,14 +34,14 @@ public class Stage_Select_Mgr : Menu_Manager
 
         //tutorial
         Stage_Element element = Instantiate(element_prefab).GetComponent<Stage_Element>();
-        element.transform.SetParent(content_trans);
+        element.transform.SetParent(content_trans, false);
         element.Init_Element("Tutorial");
         element_list.Add(element);
 
         for (int i = 1; i <= 45; i++)
         {
             element = Instantiate(element_prefab).GetComponent<Stage_Element>();
-            element.transform.SetParent(content_trans);
+            element.transform.SetParent(content_trans, false);
             element.Init_Element(i.ToString());
             element_list.Add(element);
         }

@@ -19,11 +19,11 @@ public class SimpleTimer : MonoBehaviour
 
     public bool TimerStart(System.Action act, float _start_time)
     {
-        default_start_time = _start_time;
-        current_time = default_start_time;
         Debug.Log("试图计时");
         if (cor == null)
         {
+            default_start_time = _start_time;
+            current_time = default_start_time;
             cor = StartCoroutine(TimeCounting(act));
             return true;
         }

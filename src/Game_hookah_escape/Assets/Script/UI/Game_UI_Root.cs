@@ -232,7 +232,7 @@ public class Game_UI_Root : UI_Root
     public Buff_Element Get_Buff_Element()
     {
         GameObject go = GameObject.Instantiate(buff_prefab);
-        go.transform.SetParent(buff_container);
+        go.transform.SetParent(buff_container, false);
         return go.GetComponent<Buff_Element>();
     }
 

@@ -41,7 +41,7 @@ public class Achievement_Mgr : Menu_Manager
         for (int i = 0; i <= 50; ++i)
         {
             Achieve_Element _element = GameObject.Instantiate<GameObject>(element_prefab).GetComponent<Achieve_Element>();
-            _element.transform.SetParent(content_trans);
+            _element.transform.SetParent(content_trans, false);
             element_list.Add(_element);
         }
     }

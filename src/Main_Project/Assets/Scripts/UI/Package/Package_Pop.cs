@@ -393,7 +393,7 @@ public class Package_Pop : Shop_Pop
             }
         }
         bool b = false;
-        while (!b)
+        for (int n = 0; n < sk_list.Count && !b; n++)
         {
             index_index -= 1;
             if (index_index < 0)
@@ -433,7 +433,7 @@ public class Package_Pop : Shop_Pop
             }
         }
         bool b = false;
-        while (!b)
+        for (int n = 0; n < sk_list.Count && !b; n++)
         {
             index_index += 1;
             if (index_index >= sk_list.Count)

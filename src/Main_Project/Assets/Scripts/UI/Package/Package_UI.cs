@@ -49,7 +49,7 @@ public class Package_UI : MonoBehaviour
         foreach (Skill_Data sd in list)
         {
             se = Instantiate(element_prefab).GetComponent<Skill_Element>();
-            se.transform.SetParent(content_trans);
+            se.transform.SetParent(content_trans, false);
 
             se.Set_Skill(sd.Index);
 
