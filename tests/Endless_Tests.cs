@@ -126,7 +126,7 @@ public class Endless_Tests
     public void Apply_Adds_To_The_Same_Item_And_Asks_Which_To_Drop_When_The_Slots_Are_Full()
     {
         Enter();
-        string first = Offered.First(s => s.Index != "Vacuum_Cleaner").Index;
+        string first = Offered.First(s => s.Index != "Dry_Ice").Index;
         Take(Offered.FindIndex(s => s.Index == first));
         // The next reinforcements (as between waves), refreshed by ads until they offer what is wanted.
         void Next(Func<Rule.Skill_Data, bool> want)
@@ -142,8 +142,8 @@ public class Endless_Tests
         }
         Next(s => s.Index == first);
         Assert.Equal(new[] { first + ":40", "", "", "" }, Slots);
-        // Slot 2: a vacuum cleaner, never used before it is dropped.
-        for (int n = 2; n <= 4; n++) Next(s => n == 2 ? s.Index == "Vacuum_Cleaner" : !Slots.Any(x => x.StartsWith(s.Index + ":")));
+        // Slot 2: dry ice, never used before it is dropped.
+        for (int n = 2; n <= 4; n++) Next(s => n == 2 ? s.Index == "Dry_Ice" : !Slots.Any(x => x.StartsWith(s.Index + ":")));
         Assert.All(Slots.Skip(1), s => Assert.EndsWith(":20", s));
         string[] full = Slots;
 
@@ -158,8 +158,10 @@ public class Endless_Tests
         Game_Host.Click("Reinforce_Mgr.Apply");
         Assert.True(Active("drop_pop"));
         Assert.Equal(full, Slots);
+        float speed = Gm.Speed_Factor;
         Game_Host.Click("Reinforce_Element#6.Click");   // the drop pop's second element: slot 2
         Assert.Equal(new[] { full[0], fifth.Index + ":40", full[2], full[3] }, Slots);
+        Assert.Equal(speed, Gm.Speed_Factor);
         Assert.False(Active("reinforce_mgr"));
     }
 

@@ -63,7 +63,8 @@ public class Ranking_Tests
     public void Opening_The_List_Uploads_The_Record_Registers_And_Sends_A_Changed_Nickname()
     {
         Game_Server s = Server();
-        Boot.Start();
+        string prefs = Boot.New_Prefs();
+        Boot.Start(prefs);
         Game_Data g = Game_Data.Ins();
         g.Highest_Score = 500; g.Record_Kill = 40; g.Record_Time = 90.5f; g.Record_Wave = 5; g.Nick_Name = "Tom";
         Open();
@@ -75,6 +76,7 @@ public class Ranking_Tests
         Game_Host.Click("Start_UI_Root.setting");
         Stubs.Engine.Run(0.1f);
         Game_Host.Command("click InputField#2.onEndEdit Jerry");
+        Assert.True(Boot.Saved(prefs).Register_Data_Changed);
         Game_Host.Click("Start_UI_Root.rankingList");
         Stubs.Engine.Run(1f);
         Assert.Equal("Jerry", Me(s).Nickname);
@@ -125,6 +127,14 @@ public class Ranking_Tests
         Stubs.Engine.Run(11f);
         Drag(-200, 0);
         Assert.Equal(new[] { "Ann", "Bob", "Me" }, Rows("name_text"));
+        // The menu closed while a refresh runs: its list refreshes again once reopened.
+        Drag(-200, 0);
+        Game_Host.Click("Start_UI_Root.Close_Menu");
+        Open();
+        Upload("cid", "Cid", 700);
+        Stubs.Engine.Run(11f);
+        Drag(-200, 0);
+        Assert.Equal(new[] { "Ann", "Bob", "Cid", "Me" }, Rows("name_text"));
 
         Tab("HofListButtonClick");
         Assert.Equal(new[] { "6", "5", "4", "3", "2" }, Rows("room_text"));

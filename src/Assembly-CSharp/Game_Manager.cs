@@ -784,7 +784,7 @@ public class Game_Manager : MonoBehaviour {
 
     public void Replace_Skill(int skill_id, Rule.Skill_Data new_skill) {
         if (skill_list[skill_id] != null) {
-            skill_list[skill_id].Buff_End();
+            if (skill_list[skill_id].Buff_Timer > 0f) skill_list[skill_id].Buff_End();
             Destroy(skill_list[skill_id]);
         }
         System.Type s_type = System.Type.GetType(new_skill.Class_Name);

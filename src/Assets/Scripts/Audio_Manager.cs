@@ -21,7 +21,6 @@ public class Audio_Manager : MonoBehaviour {
 	private List<AudioClip> audio_list;
 	private Dictionary<string, AudioClip> audio_dic;
 	private bool has_vacuum;
-	private bool is_pause;
 	static public Audio_Manager Ins(){
 		return instance;
 	}
@@ -65,7 +64,7 @@ public class Audio_Manager : MonoBehaviour {
 			}
 		}
 		for(int i = active_se_list.Count-1;i>=0;i--){
-			if(!is_pause && !active_se_list[i].isPlaying){
+			if(!active_se_list[i].isPlaying){
 				idle_se_stack.Push(active_se_list[i]);
 				active_se_list.RemoveAt(i);
 			}
@@ -175,7 +174,6 @@ public class Audio_Manager : MonoBehaviour {
 		}
 	}
 	public void Do_Pause(){
-		is_pause = true;
 		has_vacuum = false;
 		if(vacuum_se != null && vacuum_se.isPlaying){
 			has_vacuum = true;
@@ -190,7 +188,6 @@ public class Audio_Manager : MonoBehaviour {
 	}
 
 	public void Resume_Pause(){
-		is_pause = false;
 		if(has_vacuum && vacuum_se != null){
 			vacuum_se.Play();
 		}

@@ -38,6 +38,18 @@ public class ScoreItemGenerScript : MonoBehaviour
         
     }
 
+    //关闭时协程随之停止，其刷新标志不会再被清除
+    private void OnDisable()
+    {
+        if (ranking_list_refreshing_flag != null)
+        {
+            foreach (var key in ranking_list_refreshing_flag.Keys.ToList())
+            {
+                ranking_list_refreshing_flag[key] = false;
+            }
+        }
+    }
+
     public bool inited = false;
     public void Init()
     {

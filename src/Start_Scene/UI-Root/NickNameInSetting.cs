@@ -13,6 +13,7 @@ public class NickNameInSetting : MonoBehaviour
         input_field.onEndEdit.AddListener((string text) =>
         {
             input_field.text = SensitiveFilter.uniq.Filter(text);
+            Game_Data.Ins().Register_Data_Changed = true;
             if (string.IsNullOrEmpty(input_field.text))
             {
                 Start_UI_Root.Ins().Show_Float_Tip(LocalizationManager.GetTermTranslation("UI_Nickname_Hint_Sugg_Not_Empty"));
@@ -28,7 +29,6 @@ public class NickNameInSetting : MonoBehaviour
                 Game_Data.Ins().Nick_Name = input_field.text;
                 Save_Load_Manager.Ins().Save_Game();
             }
-            Game_Data.Ins().Register_Data_Changed = true;
         });
     }
     
