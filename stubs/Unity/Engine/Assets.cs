@@ -62,10 +62,10 @@ namespace UnityEngine
         public float volume = 1, time;
         public bool loop;
         public bool isPlaying { get; private set; }
+        bool paused;
         public void Play() => isPlaying = true;
         public void PlayDelayed(float delay) => isPlaying = true;
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
-        bool paused;
         public void Stop() { isPlaying = paused = false; time = 0; }
         public void Pause() { paused = isPlaying; isPlaying = false; }
         public void UnPause() { isPlaying |= paused; paused = false; }
