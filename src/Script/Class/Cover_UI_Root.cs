@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using DG.Tweening;
 using I2.Loc;
-using Cyvilor_network;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using I2.Loc;
-using Cyvilor_network;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Rule;
