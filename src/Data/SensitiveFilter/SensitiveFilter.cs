@@ -40,17 +40,17 @@ public class SensitiveFilter
         string str = filterText.Replace("\r", "").Replace("*", "\\*").Replace("(", "\\(")
             .Replace(")", "\\)").Replace("|", "\\|").Replace("?", "\\?").Replace("\n", "|").Replace("||", "|");
         // 负责检测每一行是否检测到终尾
-        int flag = 0;
+        int bar_count = 0;
         string str_temp = string.Empty;
         foreach (char chr in str.ToCharArray())
         {
             if (chr == '|')
             {
                 str_temp += chr.ToString();
-                flag++;
-                if (flag >= 4)
+                bar_count++;
+                if (bar_count >= 4)
                 {
-                    flag = 0;
+                    bar_count = 0;
                     str_temp = str_temp.Substring(0, str_temp.Length - 1);
                     reg_list.Add(new Regex(str_temp));
                     str_temp = string.Empty;
