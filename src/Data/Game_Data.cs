@@ -173,9 +173,9 @@ public class Game_Data
 		Skill_Lv = new Dictionary<string, int>();
 		Skill_Storage = new Dictionary<string, int>();
 		Stage_Lock = new Dictionary<string, Stage_Lock>();
-		foreach (string key2 in Sys_Data.Ins().Stage.Keys)
+		foreach (string stage_key in Sys_Data.Ins().Stage.Keys)
 		{
-			Stage_Lock.Add(key2, new Stage_Lock());
+			Stage_Lock.Add(stage_key, new Stage_Lock());
 		}
 		Stage_Pos = Vector2.zero;
 		Endless_Unlock = false;
@@ -188,23 +188,23 @@ public class Game_Data
 		Achieve_Stage_Get = new Dictionary<string, int>();
 		Achieve_Skill_Upgrade_Get = new Dictionary<string, int>();
 		Skill_Lock = new Dictionary<string, bool>();
-		foreach (string key3 in Sys_Data.Ins().Skill.Keys)
+		foreach (string skill_key in Sys_Data.Ins().Skill.Keys)
 		{
-			Skill_Lv.Add(key3, 0);
-			Skill_Storage.Add(key3, 0);
-			Achieve_Produce_Skill.Add(key3, 0);
-			Achieve_Produce_Get.Add(key3, 0);
-			Achieve_Kill_By_Skill.Add(key3, 0);
-			Achieve_Skill_Upgrade_Get.Add(key3, 0);
-			Skill_Lock.Add(key3, value: false);
+			Skill_Lv.Add(skill_key, 0);
+			Skill_Storage.Add(skill_key, 0);
+			Achieve_Produce_Skill.Add(skill_key, 0);
+			Achieve_Produce_Get.Add(skill_key, 0);
+			Achieve_Kill_By_Skill.Add(skill_key, 0);
+			Achieve_Skill_Upgrade_Get.Add(skill_key, 0);
+			Skill_Lock.Add(skill_key, value: false);
 		}
 		Skill_Storage["Hand"] = 1;
 		Skill_Storage["Swatter"] = 30;
 		Skill_Lock["Swatter"] = true;
-		foreach (string key4 in Sys_Data.Ins().Monster.Keys)
+		foreach (string monster_key in Sys_Data.Ins().Monster.Keys)
 		{
-			Achieve_Kill_Type.Add(key4, 0);
-			Achieve_Kill_Get.Add(key4, 0);
+			Achieve_Kill_Type.Add(monster_key, 0);
+			Achieve_Kill_Get.Add(monster_key, 0);
 		}
 		Equip_List = new List<string> { "Hand", "NoUse", "NoUse", "NoUse", "NoUse" };
 		Store_List = Utils.Refresh_Store();
@@ -212,7 +212,7 @@ public class Game_Data
 		Item_Chest_Get_Time = DateTime.MinValue;
 		Gold_Chest_Get_Time = DateTime.MinValue;
 		Factory_Lines = new List<Factory_Line>();
-		for (int i = 0; i < 6; i++)
+		for (int i = 0; i < Define.FACTORY_LINE_LIMIT; i++)
 		{
 			Factory_Lines.Add(new Factory_Line());
 		}
@@ -221,10 +221,10 @@ public class Game_Data
 		Is_Factory_Storage_Up = false;
 		Factory_Efficiency_Up_Time = DateTime.MinValue;
 		Is_Factory_Efficiency_Up = false;
-		for (int j = 1; j <= 45; j++)
+		for (int stage_id = Define.MIN_STAGE_ID; stage_id <= Define.MAX_STAGE_ID; stage_id++)
 		{
-			Achieve_Stage.Add(j.ToString(), -1);
-			Achieve_Stage_Get.Add(j.ToString(), -1);
+			Achieve_Stage.Add(stage_id.ToString(), -1);
+			Achieve_Stage_Get.Add(stage_id.ToString(), -1);
 		}
 		Last_Save_Time = DateTime.MinValue;
 		Sign_In_Index = 0;
@@ -316,15 +316,15 @@ public class Game_Data
 				Skill_Lock.Add(key, value: false);
 			}
 		}
-		foreach (string key2 in Sys_Data.Ins().Monster.Keys)
+		foreach (string monster_key in Sys_Data.Ins().Monster.Keys)
 		{
-			if (!Achieve_Kill_Type.ContainsKey(key2))
+			if (!Achieve_Kill_Type.ContainsKey(monster_key))
 			{
-				Achieve_Kill_Type.Add(key2, 0);
+				Achieve_Kill_Type.Add(monster_key, 0);
 			}
-			if (!Achieve_Kill_Get.ContainsKey(key2))
+			if (!Achieve_Kill_Get.ContainsKey(monster_key))
 			{
-				Achieve_Kill_Get.Add(key2, 0);
+				Achieve_Kill_Get.Add(monster_key, 0);
 			}
 		}
 		if (Password.Length > 0)
