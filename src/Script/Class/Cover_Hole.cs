@@ -16,18 +16,18 @@ public class Cover_Hole : MonoBehaviour
 
 	public void make_a_hole_for_button(RectTransform btn_trans)
 	{
-		float num = 20f;
+		float margin = 20f;
 		Vector2 sizeDelta = btn_trans.sizeDelta;
-		Vector2 vector = sizeDelta;
-		vector.x += num;
-		vector.y += num;
+		Vector2 hole_size = sizeDelta;
+		hole_size.x += margin;
+		hole_size.y += margin;
 		top_cover_trans.sizeDelta = new Vector2(1800f, 2000f);
-		top_cover_trans.position = new Vector2(btn_trans.position.x + (0.5f - btn_trans.pivot.x) * sizeDelta.x, btn_trans.position.y + 1000f + sizeDelta.y / 2f + (0.5f - btn_trans.pivot.y) * sizeDelta.y + num / 2f);
+		top_cover_trans.position = new Vector2(btn_trans.position.x + (0.5f - btn_trans.pivot.x) * sizeDelta.x, btn_trans.position.y + 1000f + sizeDelta.y / 2f + (0.5f - btn_trans.pivot.y) * sizeDelta.y + margin / 2f);
 		bottom_cover_trans.sizeDelta = new Vector2(1800f, 2000f);
-		bottom_cover_trans.position = new Vector2(btn_trans.position.x + (0.5f - btn_trans.pivot.x) * sizeDelta.x, btn_trans.position.y - 1000f - sizeDelta.y / 2f + (0.5f - btn_trans.pivot.y) * sizeDelta.y - num / 2f);
-		left_cover_trans.sizeDelta = new Vector2(1800f, vector.y);
-		left_cover_trans.position = new Vector2(btn_trans.position.x - 900f - sizeDelta.x / 2f + (0.5f - btn_trans.pivot.x) * sizeDelta.x - num / 2f, btn_trans.position.y + (0.5f - btn_trans.pivot.y) * sizeDelta.y);
-		right_cover_trans.sizeDelta = new Vector2(1800f, vector.y);
-		right_cover_trans.position = new Vector2(btn_trans.position.x + 900f + sizeDelta.x / 2f + (0.5f - btn_trans.pivot.x) * sizeDelta.x + num / 2f, btn_trans.position.y + (0.5f - btn_trans.pivot.y) * sizeDelta.y);
+		bottom_cover_trans.position = new Vector2(btn_trans.position.x + (0.5f - btn_trans.pivot.x) * sizeDelta.x, btn_trans.position.y - 1000f - sizeDelta.y / 2f + (0.5f - btn_trans.pivot.y) * sizeDelta.y - margin / 2f);
+		left_cover_trans.sizeDelta = new Vector2(1800f, hole_size.y);
+		left_cover_trans.position = new Vector2(btn_trans.position.x - 900f - sizeDelta.x / 2f + (0.5f - btn_trans.pivot.x) * sizeDelta.x - margin / 2f, btn_trans.position.y + (0.5f - btn_trans.pivot.y) * sizeDelta.y);
+		right_cover_trans.sizeDelta = new Vector2(1800f, hole_size.y);
+		right_cover_trans.position = new Vector2(btn_trans.position.x + 900f + sizeDelta.x / 2f + (0.5f - btn_trans.pivot.x) * sizeDelta.x + margin / 2f, btn_trans.position.y + (0.5f - btn_trans.pivot.y) * sizeDelta.y);
 	}
 }
