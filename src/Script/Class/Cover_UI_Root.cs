@@ -79,7 +79,7 @@ public class Cover_UI_Root : UI_Root
 			{
 				show_id = 0;
 			}
-			tips_txt.text = LocalizationManager.GetTermTranslation(tips_list[show_id], true, 0, true, false, null, null, true);
+			tips_txt.text = LocalizationManager.GetTermTranslation(tips_list[show_id]);
 			tips_timer = 3f;
 		}
 	}
@@ -87,19 +87,19 @@ public class Cover_UI_Root : UI_Root
 	private void Reset_Tips()
 	{
 		tips_list = new List<string>();
-		List<int> list = new List<int>();
-		for (int i = 0; i < 16; i++)
+		List<int> tip_numbers = new List<int>();
+		for (int i = 0; i < Define.TIPS_COUNT; i++)
 		{
-			list.Add(i + 1);
+			tip_numbers.Add(i + 1);
 		}
-		while (list.Count > 0)
+		while (tip_numbers.Count > 0)
 		{
-			int index = UnityEngine.Random.Range(0, list.Count);
-			tips_list.Add("Tips_" + list[index]);
-			list.RemoveAt(index);
+			int index = UnityEngine.Random.Range(0, tip_numbers.Count);
+			tips_list.Add("Tips_" + tip_numbers[index]);
+			tip_numbers.RemoveAt(index);
 		}
 		show_id = 0;
-		tips_txt.text = LocalizationManager.GetTermTranslation(tips_list[show_id], true, 0, true, false, null, null, true);
+		tips_txt.text = LocalizationManager.GetTermTranslation(tips_list[show_id]);
 		tips_timer = 3f;
 	}
 
