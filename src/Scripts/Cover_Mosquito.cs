@@ -11,10 +11,9 @@ public class Cover_Mosquito : Mosquito
 		dis = 30f;
 		close_speed = Random.Range(0.85f, 1.15f) * 30f;
 		dodge_speed = Random.Range(0.85f, 1.15f) * 1200f;
-		acceleration = dodge_speed * 7.5f;
+		acceleration = dodge_speed * Define.ACCELERATE_FACTOR;
 		Set_Target();
-		Vector2 a = target_pos;
-		speed_v2 = a * dodge_speed / Math_Utils.Get_Dis(a);
+		speed_v2 = target_pos * dodge_speed / Math_Utils.Get_Dis(target_pos);
 		base.transform.localEulerAngles = new Vector3(0f, 0f, Random.Range(-15, 15));
 		base.transform.localScale = Vector3.zero;
 		sp.flipX = Random.Range(0, 2) == 0;
@@ -68,35 +67,35 @@ public class Cover_Mosquito : Mosquito
 
 	protected override void Do_Scale()
 	{
-		float num = dis * 0.75f;
-		base.transform.localScale = new Vector3(num, num, 0f);
+		float new_scale = dis * 0.75f;
+		base.transform.localScale = new Vector3(new_scale, new_scale, 0f);
 	}
 
 	protected override void Do_Move()
 	{
-		Vector2 a = base.transform.localPosition;
-		Vector2 vector = target_pos - a;
-		float num = dodge_speed * Time.deltaTime;
-		if (Math_Utils.Get_Dis_SQR(vector) <= num * num)
+		Vector2 origin_v2 = base.transform.localPosition;
+		Vector2 direction = target_pos - origin_v2;
+		float move_distance = dodge_speed * Time.deltaTime;
+		if (Math_Utils.Get_Dis_SQR(direction) <= move_distance * move_distance)
 		{
 			Set_Target();
-			vector = target_pos - a;
+			direction = target_pos - origin_v2;
 		}
-		float num2 = acceleration * Time.deltaTime;
-		Vector2 a2 = vector * dodge_speed / Math_Utils.Get_Dis(vector);
-		Vector2 a3 = a2 - speed_v2;
-		if (Math_Utils.Get_Dis_SQR(a3) <= num2 * num2)
+		float acceleration_value = acceleration * Time.deltaTime;
+		Vector2 expect_v2 = direction * dodge_speed / Math_Utils.Get_Dis(direction);
+		Vector2 expect_acc = expect_v2 - speed_v2;
+		if (Math_Utils.Get_Dis_SQR(expect_acc) <= acceleration_value * acceleration_value)
 		{
-			speed_v2 = a2;
+			speed_v2 = expect_v2;
 		}
 		else
 		{
-			a3 = a3 * num2 / Math_Utils.Get_Dis(a3);
-			speed_v2 += a3;
+			expect_acc = expect_acc * acceleration_value / Math_Utils.Get_Dis(expect_acc);
+			speed_v2 += expect_acc;
 		}
-		Vector3 localPosition = a + speed_v2 * Time.deltaTime * (50f + dis) / 150f;
-		localPosition.z = 200f - dis;
-		base.transform.localPosition = localPosition;
+		Vector3 final_v3 = origin_v2 + speed_v2 * Time.deltaTime * (50f + dis) / 150f;
+		final_v3.z = 200f - dis;
+		base.transform.localPosition = final_v3;
 	}
 
 	public override void Dispel()
