@@ -107,7 +107,7 @@ public class Factory_Element : MonoBehaviour
         full_obj.SetActive(false);
 
         // 最大库存
-        int storage_max = line.Storage_Limit_Lv * 5 + 20;
+        int storage_max = line.Storage_Limit_Lv * Define.FACTORY_STORAGE_UPGRADE + Define.FACTORY_STORAGE_BASE;
 
         title_txt.text = Insert_Value_Utils.Do_Insert_Value_By_Key("UI_Factory_Line_Title", (line_index + 1).ToString());
 
@@ -146,7 +146,7 @@ public class Factory_Element : MonoBehaviour
         icon_img.sprite = Texture_Manager.Ins().Skill_Icon[skill.UI_Key];
         type_img.sprite = Texture_Manager.Ins().Skill_Type_Icon[(int)skill.Item_Type];
 
-        int storage_max = line.Storage_Limit_Lv * 5 + 20;
+        int storage_max = line.Storage_Limit_Lv * Define.FACTORY_STORAGE_UPGRADE + Define.FACTORY_STORAGE_BASE;
         // 库存上限提高状态
         if (Game_Data.Ins().Is_Factory_Storage_Up)
         {
@@ -227,10 +227,10 @@ public class Factory_Element : MonoBehaviour
         string title = LocalizationManager.GetTermTranslation("UI_New_Line_Title");
         string content = LocalizationManager.GetTermTranslation("UI_New_Line_Des");
 
-        int next_line_cost = 100;
+        int next_line_cost = Define.FACTORY_LINE_UPGRADE_COST;
         for (int i = 0; i < Game_Data.Ins().Factory_Lv; i++)
         {
-            next_line_cost *= 10;
+            next_line_cost *= Define.FACTORY_LINE_UPGRADE_FACTOR;
         }
 
         cost_pop.Show(0, title, content, next_line_cost, true, Unlock_Callback);
@@ -341,7 +341,7 @@ public class Factory_Element : MonoBehaviour
         };
 
         TalkingDataGA.OnEvent("金币全额", parameters);
-        TDGAItem.OnPurchase("加速生产", 1, 600);
+        TDGAItem.OnPurchase("加速生产", 1, Define.LINE_SPEED_UP_COST);
     }
 
     /// <summary>
@@ -408,12 +408,12 @@ public class Factory_Element : MonoBehaviour
         var cost_pop = Start_UI_Root.Ins().gold_cost_pop_mgr;
 
         string title = LocalizationManager.GetTermTranslation("UI_Line_Upgrade_Title");
-        string content = Insert_Value_Utils.Do_Insert_Value_By_Key("UI_Line_Upgrade_Des", 5.ToString());
+        string content = Insert_Value_Utils.Do_Insert_Value_By_Key("UI_Line_Upgrade_Des", Define.FACTORY_STORAGE_UPGRADE.ToString());
 
-        int level_up_cost = 500;
+        int level_up_cost = Define.FACTORY_STORAGE_UPGRADE_BASIC;
         for (int i = 0; i < line.Storage_Limit_Lv; i++)
         {
-            level_up_cost *= 2;
+            level_up_cost *= Define.FACTORY_STORAGE_UPGRADE_FACTOR;
         }
 
         cost_pop.Show(1, title, content, level_up_cost, true, Storage_Up_Callback);

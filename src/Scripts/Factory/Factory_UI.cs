@@ -53,7 +53,7 @@ public class Factory_UI : MonoBehaviour
     {
         ele_list = new List<Factory_Element>();
 
-        for (int i=0;i<6;i++)
+        for (int i=0;i<Define.FACTORY_LINE_LIMIT;i++)
         {
             var ele = Instantiate(element_prefab).GetComponent<Factory_Element>();
             ele.transform.SetParent(content_trans, false);
