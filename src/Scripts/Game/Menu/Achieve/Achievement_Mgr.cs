@@ -134,7 +134,7 @@ public class Achievement_Mgr : Menu_Manager
         switch_tags[2].SetActive(false);
 
         int _id = 0;
-        for (int i = 1; i <= 45; ++i)
+        for (int i = Define.MIN_STAGE_ID; i <= Define.MAX_STAGE_ID; ++i)
         {
             Achieve_Element _element = element_list[_id];
             _element.gameObject.SetActive(true);
