@@ -3,16 +3,16 @@ using UnityEngine.UI;
 
 public class UI_Root : MonoBehaviour
 {
-    public static int screen_width = 640;
-    public static int screen_height = 1136;
+    public static int screen_width = Define.SCREEN_WIDTH;
+    public static int screen_height = Define.SCREEN_HEIGHT;
     protected void Reset_Cavans_Size()
     {
-        screen_width = 640;
-        screen_height = 1136;
+        screen_width = Define.SCREEN_WIDTH;
+        screen_height = Define.SCREEN_HEIGHT;
         if (Screen.width / Screen.height > screen_width / screen_width)
         {
             int temp = Screen.width * screen_height / Screen.height;
-            if (temp >= 640)
+            if (temp >= Define.SCREEN_WIDTH)
             {
                 screen_width = temp;
             }
@@ -24,7 +24,7 @@ public class UI_Root : MonoBehaviour
         else
         {
             int temp = Screen.height * screen_width / Screen.width;
-            if (temp >= 1136)
+            if (temp >= Define.SCREEN_HEIGHT)
             {
                 screen_height = temp;
             }
