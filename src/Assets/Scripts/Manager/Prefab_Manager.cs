@@ -10,7 +10,7 @@ public class Prefab_Manager : MonoBehaviour
     {
         if (instance == null)
         {
-            instance = (Prefab_Manager)GameObject.Find("Dont_Destory_Root").AddComponent<Prefab_Manager>();
+            instance = GameObject.Find("Dont_Destory_Root").AddComponent<Prefab_Manager>();
             instance.init();
         }
         return instance;

@@ -11,7 +11,7 @@ public class Sound_Manager : MonoBehaviour
     {
         if (instance == null)
         {
-            instance = (Sound_Manager)GameObject.Find("Dont_Destory_Root").AddComponent<Sound_Manager>();
+            instance = GameObject.Find("Dont_Destory_Root").AddComponent<Sound_Manager>();
             instance.init();
         }
         return instance;

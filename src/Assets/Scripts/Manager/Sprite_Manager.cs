@@ -12,7 +12,7 @@ public class Sprite_Manager : MonoBehaviour
     {
         if (instance == null)
         {
-            instance = (Sprite_Manager)GameObject.Find("Dont_Destory_Root").AddComponent<Sprite_Manager>();
+            instance = GameObject.Find("Dont_Destory_Root").AddComponent<Sprite_Manager>();
             instance.init();
         }
         return instance;
