@@ -61,7 +61,7 @@ public class Sys_Data
 
 	private T prase_string_to_data<T>(List<string> data_string) where T : Csv_Data, new()
 	{
-		T val = Activator.CreateInstance<T>();
+		T val = new T();
 		val.parse_with_string(data_string);
 		return val;
 	}
