@@ -15,8 +15,7 @@ public class JsonHelper
         JsonSerializer serializer = new JsonSerializer();
         StringReader sr = new StringReader(json);
         object o = serializer.Deserialize(new JsonTextReader(sr), typeof(T));
-        T t = o as T;
-        return t;
+        return o as T;
     }
 
     static public List<T> DeserializeJsonToList<T>(string json) where T : class
@@ -24,8 +23,7 @@ public class JsonHelper
         JsonSerializer serializer = new JsonSerializer();
         StringReader sr = new StringReader(json);
         object o = serializer.Deserialize(new JsonTextReader(sr), typeof(List<T>));
-        List<T> list = o as List<T>;
-        return list;
+        return o as List<T>;
     }
 
     static public Dictionary<T1, T2> DeserializeJsonToDictionary<T1, T2>(string json)
@@ -33,8 +31,7 @@ public class JsonHelper
         var jsonSerializer = new JsonSerializer();
         StringReader s = new StringReader(json);
         object o = jsonSerializer.Deserialize(new JsonTextReader(s), typeof(Dictionary<T1, T2>));
-        var d = o as Dictionary<T1, T2>;
-        return d;
+        return o as Dictionary<T1, T2>;
     }
 
     static public T DeserializeAnonymousType<T>(string json, T anonymousTypeObject)
