@@ -75,18 +75,18 @@ public class Save_Load_Manager
     public List<T> GetList<T>(string key)
     {
         string value = PlayerPrefs.GetString(key, "");
-        JsonSerializer JsonSerializerd = new JsonSerializer();
-        TextReader TextReader = new StringReader(value);
-        object ObjectTest = JsonSerializerd.Deserialize(new JsonTextReader(TextReader), typeof(List<T>));
-        return ObjectTest as List<T>;
+        JsonSerializer serializer = new JsonSerializer();
+        TextReader reader = new StringReader(value);
+        object obj = serializer.Deserialize(new JsonTextReader(reader), typeof(List<T>));
+        return obj as List<T>;
     }
 
     public Dictionary<T1, T2> GetDictionary<T1, T2>(string key)
     {
         string value = PlayerPrefs.GetString(key, "");
-        JsonSerializer JsonSerializerd = new JsonSerializer();
-        TextReader TextReader = new StringReader(value);
-        object ObjectTest = JsonSerializerd.Deserialize(new JsonTextReader(TextReader), typeof(Dictionary<T1, T2>));
-        return ObjectTest as Dictionary<T1, T2>;
+        JsonSerializer serializer = new JsonSerializer();
+        TextReader reader = new StringReader(value);
+        object obj = serializer.Deserialize(new JsonTextReader(reader), typeof(Dictionary<T1, T2>));
+        return obj as Dictionary<T1, T2>;
     }
 }
