@@ -41,8 +41,8 @@ public class Blind_Eye : MonoBehaviour
 			ani.Play("Blind_Close_1", 0, 0f);
 			return;
 		}
-		int num = Random.Range(1, 6);
-		string stateName = "Blind_Close_" + num;
+		int close_index = Random.Range(1, 6);
+		string stateName = "Blind_Close_" + close_index;
 		ani.Play(stateName, 0, 0f);
 	}
 
@@ -87,31 +87,31 @@ public class Blind_Eye : MonoBehaviour
 
 	private void Do_Move()
 	{
-		Vector2 a = base.transform.position;
-		Vector2 vector = target_pos - a;
-		float num = dodge_speed * Time.deltaTime;
-		if (!Is_In_Save_Area() || Math_Utils.Get_Dis_SQR(vector) <= num * num)
+		Vector2 origin_v2 = base.transform.position;
+		Vector2 direction = target_pos - origin_v2;
+		float move_distance = dodge_speed * Time.deltaTime;
+		if (!Is_In_Save_Area() || Math_Utils.Get_Dis_SQR(direction) <= move_distance * move_distance)
 		{
 			Set_Target();
-			vector = target_pos - a;
+			direction = target_pos - origin_v2;
 			dodge_speed = 100f;
 		}
 		else
 		{
-			float num2 = acceleration * Time.deltaTime;
-			Vector2 a2 = vector * dodge_speed / Math_Utils.Get_Dis(vector);
-			Vector2 a3 = a2 - speed_v2;
-			if (Math_Utils.Get_Dis_SQR(a3) <= num2 * num2)
+			float acceleration_value = acceleration * Time.deltaTime;
+			Vector2 expect_v2 = direction * dodge_speed / Math_Utils.Get_Dis(direction);
+			Vector2 expect_acc = expect_v2 - speed_v2;
+			if (Math_Utils.Get_Dis_SQR(expect_acc) <= acceleration_value * acceleration_value)
 			{
-				speed_v2 = a2;
+				speed_v2 = expect_v2;
 			}
 			else
 			{
-				a3 = a3 * num2 / Math_Utils.Get_Dis(a3);
-				speed_v2 += a3;
+				expect_acc = expect_acc * acceleration_value / Math_Utils.Get_Dis(expect_acc);
+				speed_v2 += expect_acc;
 			}
 		}
-		Vector3 position = a + speed_v2 * Time.deltaTime;
+		Vector3 position = origin_v2 + speed_v2 * Time.deltaTime;
 		base.transform.position = position;
 	}
 
