@@ -87,30 +87,30 @@ public class Failure_Stage : Menu_Manager
 			TDGAMission.OnFailed("无尽模式", "波数" + Game_Manager.Ins().endless_stage_count);
 			return;
 		}
-		int num = 0;
+		int difficult = 0;
 		if (Game_Manager.Is_Double_Amount)
 		{
-			num++;
+			difficult++;
 		}
 		if (Game_Manager.Is_Double_Hp)
 		{
-			num++;
+			difficult++;
 		}
 		if (Game_Manager.Is_Blind)
 		{
-			num++;
+			difficult++;
 		}
 		if (Game_Manager.Is_One_Blood)
 		{
-			num++;
+			difficult++;
 		}
 		if (Game_Manager.Ins().blood > 0)
 		{
-			TDGAMission.OnFailed(Game_Manager.Stage_Index + " 难度" + num, "玩家放弃");
+			TDGAMission.OnFailed(Game_Manager.Stage_Index + " 难度" + difficult, "玩家放弃");
 		}
 		else
 		{
-			TDGAMission.OnFailed(Game_Manager.Stage_Index + " 难度" + num, "失败");
+			TDGAMission.OnFailed(Game_Manager.Stage_Index + " 难度" + difficult, "失败");
 		}
 	}
 
