@@ -112,7 +112,7 @@ public class Mosquito : MonoBehaviour
     ani_key = mosquito_data.Ani_Key;
     close_speed = Random.Range(0.85f, 1.15f) * mosquito_data.Charge_Speed;
     dodge_speed = Random.Range(0.85f, 1.15f) * mosquito_data.Dodge_Speed;
-    acceleration = dodge_speed * 7.5f;
+    acceleration = dodge_speed * Define.ACCELERATE_FACTOR;
     speed_up_timer = 0;
     summon_timer = 0;
     max_hp = Mathf.CeilToInt(mosquito_data.HP * hp_f);
@@ -138,7 +138,7 @@ public class Mosquito : MonoBehaviour
     {
       if (Game_Manager.Ins().Mad_Buff_Count <= 0)
       {
-        Game_Manager.Ins().Attack_Factor *= 1.5f;
+        Game_Manager.Ins().Attack_Factor *= Define.MOSQUITO_MAD_FACTOR;
 
       }
       Game_Manager.Ins().Mad_Buff_Count += 1;
@@ -177,7 +177,7 @@ public class Mosquito : MonoBehaviour
           if (dis >= 100)
           {
             dis = 100;
-            if (Is_In_Save_Area() == true && Game_Manager.Ins().total_bite < 6)
+            if (Is_In_Save_Area() == true && Game_Manager.Ins().total_bite < Define.MAX_BITE_COUNT)
             {
               drink_timer = 0;
               Change_State(Define.Mosquito_State.Drink);
@@ -315,7 +315,7 @@ public class Mosquito : MonoBehaviour
   {
     if (has_fury == true && mosquito_state != Define.Mosquito_State.Fury)
     {
-      fury -= 15 * Time.deltaTime;
+      fury -= Define.FURY_DECREASE * Time.deltaTime;
       if (fury < 0)
       {
         fury = 0;
@@ -341,7 +341,7 @@ public class Mosquito : MonoBehaviour
     // 永久毒
     foreach (var item in Game_Manager.Ins().Posion)
     {
-      if (dis > 30)
+      if (dis > Define.POISON_EFFECT_DIS)
       {
         float damage = item.Value * Time.deltaTime * resist_rate;
         poison_damage += damage;
@@ -389,7 +389,7 @@ public class Mosquito : MonoBehaviour
       poison_effect_timer -= Time.deltaTime;
       if (poison_effect_timer <= 0 && poison_damage >= 1)
       {
-        poison_effect_timer = 0.35f;
+        poison_effect_timer = Define.POISON_EFFECT_TIME;
 
         Game_Manager.Ins().Show_Damage_Text(this, Mathf.RoundToInt(poison_damage), true);
         poison_damage = 0;
@@ -524,15 +524,15 @@ public class Mosquito : MonoBehaviour
 
     if (rotation.z >= 15)
     {
-      rotation.z -= 60 * Time.deltaTime;
+      rotation.z -= Define.MOSQUITO_ROTATE_SPEED * Time.deltaTime;
     }
     else if (rotation.z <= -15)
     {
-      rotation.z += 60 * Time.deltaTime;
+      rotation.z += Define.MOSQUITO_ROTATE_SPEED * Time.deltaTime;
     }
     else
     {
-      rotation.z += (Random.Range(0, 2) == 0 ? 1 : -1) * 60 * Time.deltaTime;
+      rotation.z += (Random.Range(0, 2) == 0 ? 1 : -1) * Define.MOSQUITO_ROTATE_SPEED * Time.deltaTime;
     }
 
     transform.localEulerAngles = rotation;
@@ -624,7 +624,7 @@ public class Mosquito : MonoBehaviour
     }
 
     // 閃避失敗
-    speed_up_timer = 0.5f;
+    speed_up_timer = Define.HIT_SPEED_UP_TIME;
 
     if (skill_data.Is_Break_Armor == false)
     {
@@ -638,7 +638,7 @@ public class Mosquito : MonoBehaviour
       if (has_fury == true && mosquito_state != Define.Mosquito_State.Fury)
       {
         drink_timer = 0;
-        fury += 30;
+        fury += Define.FURY_INCREASE;
         if (fury >= 100)
         {
           Set_Fury_Color();
@@ -916,7 +916,7 @@ public class Mosquito : MonoBehaviour
       });
 
       // 防止落空判定(減低點擊範圍)
-      summon_timer = 0.3f;
+      summon_timer = Define.SUMMON_INVINCIBLE_TIME;
     }
 
     // 召喚
@@ -937,7 +937,7 @@ public class Mosquito : MonoBehaviour
           new_m.dis = 30;
         }
 
-        new_m.summon_timer = 0.3f;
+        new_m.summon_timer = Define.SUMMON_INVINCIBLE_TIME;
 
         // 召喚特效
         Vector3 effect_pos = new_m.transform.position;
@@ -987,7 +987,7 @@ public class Mosquito : MonoBehaviour
         new_m.fury = fury;
         new_m.is_divide_body = true;
         new_m.Reactive();
-        new_m.summon_timer = 0.3f;
+        new_m.summon_timer = Define.SUMMON_INVINCIBLE_TIME;
       }
     }
 
@@ -1012,7 +1012,7 @@ public class Mosquito : MonoBehaviour
         new_m.is_divide_body = true;
         new_m.is_image_body = true;
         new_m.Reactive();
-        new_m.summon_timer = 0.3f;
+        new_m.summon_timer = Define.SUMMON_INVINCIBLE_TIME;
       }
     }
 
