@@ -178,7 +178,7 @@ public class Game_Manager : MonoBehaviour {
             }
         }
         Tutorial_Mgr.tutorial_step = Define.Tutorial_Step.Mosquito_Create;
-        Strength_Factor = 10;
+        Strength_Factor = Define.BASIC_STRENGTH_DAMAGE;
         Charm_Factor = 1f;
         Agile_Factor = 1f;
         Will_Factor = 0f;
@@ -186,19 +186,19 @@ public class Game_Manager : MonoBehaviour {
             switch (Game_Data.Ins().Fighting_Character) {
                 case Define.Character.Father:
                     Strength_Factor = 40; //等效力量100
-                    blood_limit = 16;
+                    blood_limit = Define.PLAYER_BASIC_HP_FATHER;
                     break;
                 case Define.Character.Mother:
                     Charm_Factor = 1.5f; //等效魅力50
-                    blood_limit = 12;
+                    blood_limit = Define.PLAYER_BASIC_HP_MOTHER;
                     break;
                 case Define.Character.Older_Sister:
                     Agile_Factor = 1.5f;
-                    blood_limit = 8;
+                    blood_limit = Define.PLAYER_BASIC_HP_SISTER;
                     break;
                 case Define.Character.Cat:
                     Will_Factor = 1f / 6f;
-                    blood_limit = 6;
+                    blood_limit = Define.PLAYER_BASIC_HP_CAT;
                     break;
                 default:
                     break;
@@ -206,20 +206,20 @@ public class Game_Manager : MonoBehaviour {
         } else {
             switch (Game_Data.Ins().Fighting_Character) {
                 case Define.Character.Father:
-                    Strength_Factor = 10 + Game_Data.Ins().Strength_Lv * 3;
-                    blood_limit = 16;
+                    Strength_Factor = Define.BASIC_STRENGTH_DAMAGE + Game_Data.Ins().Strength_Lv * Define.STRENGTH_DAMAGE_PER_LV;
+                    blood_limit = Define.PLAYER_BASIC_HP_FATHER;
                     break;
                 case Define.Character.Mother:
-                    Charm_Factor = (1f + Game_Data.Ins().Charm_Lv * 0.05f);
-                    blood_limit = 12;
+                    Charm_Factor = (1f + Game_Data.Ins().Charm_Lv * Define.CHARM_EFFECT_PER_LV);
+                    blood_limit = Define.PLAYER_BASIC_HP_MOTHER;
                     break;
                 case Define.Character.Older_Sister:
-                    Agile_Factor = (1f + Game_Data.Ins().Agile_Lv * 0.05f);
-                    blood_limit = 8;
+                    Agile_Factor = (1f + Game_Data.Ins().Agile_Lv * Define.AGILE_EFFECT_PER_LV);
+                    blood_limit = Define.PLAYER_BASIC_HP_SISTER;
                     break;
                 case Define.Character.Cat:
                     Will_Factor = Game_Data.Ins().Will_Lv / 60f;
-                    blood_limit = 6;
+                    blood_limit = Define.PLAYER_BASIC_HP_CAT;
                     break;
                 default:
                     break;
@@ -306,7 +306,7 @@ public class Game_Manager : MonoBehaviour {
         } else {
             equips = Game_Data.Ins().Equip_List;
         }
-        for (int i = 0; i < 5; ++i) {
+        for (int i = 0; i < Define.EQUIP_COUNT; ++i) {
             string equip_name = equips[i];
             if (equip_name.Length > 0 && equip_name != "NoUse")
             {
@@ -335,7 +335,7 @@ public class Game_Manager : MonoBehaviour {
             Game_UI_Root.Ins().potrait_mgr.Reset_Potrait();
         }
         se_timer += Time.deltaTime * Mathf.Sqrt(total_alive);
-        if (se_timer > 10f) {
+        if (se_timer > Define.MOSQUITO_SE_TIME) {
             se_timer = 0f;
             Audio_Manager.Ins().play_mosquito_sound();
         }
@@ -355,7 +355,7 @@ public class Game_Manager : MonoBehaviour {
                             Set_Create_Weight(Sys_Data.Ins().Stage[Stage_Index].Follower_List);
                         } else {
                             game_phase = Define.Game_Phase.Rest;
-                            create_timer = 2f;
+                            create_timer = Define.REST_TIME;
                         }
                     } else {
                         if (Is_Tutorial) {
@@ -428,7 +428,7 @@ public class Game_Manager : MonoBehaviour {
                 if (total_boss_hp <= 0) {
                     total_boss_max_hp = 0;
                     game_phase = Define.Game_Phase.Rest;
-                    create_timer = 2f;
+                    create_timer = Define.REST_TIME;
                     
                 }
                 break;
@@ -499,7 +499,7 @@ public class Game_Manager : MonoBehaviour {
         if (mo.mosquito_data.Is_Command) {
             Mad_Buff_Count--;
             if (Mad_Buff_Count <= 0) {
-                Attack_Factor /= 1.5f;
+                Attack_Factor /= Define.MOSQUITO_MAD_FACTOR;
             }
         }
         int id = mo.in_list_id;

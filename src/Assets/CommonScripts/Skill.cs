@@ -35,7 +35,7 @@ public class Skill : MonoBehaviour {
         skill_data = sd;
 
         if (Game_Manager.Is_Endless) {
-            skill_lv = 4;
+            skill_lv = Define.ENDLESS_SKILL_LEVEL;
         }
         else {
             skill_lv = Game_Data.Ins().Skill_Lv [sd.Index];
@@ -205,7 +205,7 @@ public class Skill : MonoBehaviour {
                 has_effect = true;
 
                 if (Game_Manager.Ins().Mad_Buff_Count <= 0) {
-                    Game_Manager.Ins().Attack_Factor *= 1.5f;
+                    Game_Manager.Ins().Attack_Factor *= Define.MOSQUITO_MAD_FACTOR;
                 }
                 Game_Manager.Ins().Mad_Buff_Count++;
             }
@@ -252,7 +252,7 @@ public class Skill : MonoBehaviour {
         if (skill_data.Can_Mosquito_Mad) {
             Game_Manager.Ins().Mad_Buff_Count--;
             if (Game_Manager.Ins().Mad_Buff_Count <= 0) {
-                Game_Manager.Ins().Attack_Factor /= 1.5f;
+                Game_Manager.Ins().Attack_Factor /= Define.MOSQUITO_MAD_FACTOR;
             }
         }
 

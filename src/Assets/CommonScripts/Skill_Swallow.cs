@@ -64,8 +64,8 @@ public class Skill_Swallow : Skill {
     }
 
     private void Do_Drag(Mosquito target) {
-        float rate = Mathf.Min(skill_power.Special_Ability / target.hp, 3);
-        float add = 50 * Time.deltaTime * rate;
+        float rate = Mathf.Min(skill_power.Special_Ability / target.hp, Define.VACUUM_MAX_SPEED_FACTOR);
+        float add = Define.VACUUM_DRAG_DIS_SPEED * Time.deltaTime * rate;
         if (Mathf.Abs(target.dis - 75) < add) {
             target.dis = 75;
         }
@@ -75,7 +75,7 @@ public class Skill_Swallow : Skill {
 
         Vector2 move_v2 = Game_Manager.Ins().vacuum_trans.position - target.transform.position;
         float dis = Math_Utils.Get_Dis(move_v2);
-        float speed = 1000 * Time.deltaTime * rate;
+        float speed = Define.VACUUM_DRAG_SPEED * Time.deltaTime * rate;
 
         if (dis <= speed) {
             target.Be_Swallow(skill_data.Index);
