@@ -48,9 +48,9 @@ public class Blind_Eye : MonoBehaviour
 
 	public void Be_Bite(Vector2 pos)
 	{
-		if (bite_timer < 3f)
+		if (bite_timer < Define.BITE_AWAKE_TIME)
 		{
-			bite_timer = 3f;
+			bite_timer = Define.BITE_AWAKE_TIME;
 		}
 		if (Game_Manager.Ins().Awake_Buff_Count <= 0)
 		{

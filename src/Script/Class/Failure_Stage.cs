@@ -49,8 +49,8 @@ public class Failure_Stage : Menu_Manager
 
 	public override void Do_Show()
 	{
-		basic_txt.text = Mathf.CeilToInt(Game_Manager.Ins().kill_reward / 10f).ToString();
-		gold = Mathf.CeilToInt(Game_Manager.Ins().kill_reward / 10f * Game_Manager.Charm_Factor);
+		basic_txt.text = Mathf.CeilToInt(Game_Manager.Ins().kill_reward / (float)Define.KILL_REWARD_FACTOR).ToString();
+		gold = Mathf.CeilToInt(Game_Manager.Ins().kill_reward / (float)Define.KILL_REWARD_FACTOR * Game_Manager.Charm_Factor);
 		if (gold <= 0)
 		{
 			Do_Close();

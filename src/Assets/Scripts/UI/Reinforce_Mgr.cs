@@ -61,7 +61,7 @@ public class Reinforce_Mgr : MonoBehaviour
         drop_pop.SetActive (false);
 
         // 金币刷新重置为 300
-        gold_cost = 300;
+        gold_cost = Define.ENDLESS_REFRESH_COST;
         gold_refresh_count = 0;
         gold_txt.text = gold_cost.ToString ();
         if( Game_Data.Ins().Gold >= gold_cost)
@@ -109,7 +109,7 @@ public class Reinforce_Mgr : MonoBehaviour
     // 刷新道具
     public void Reset_Element ()
     {
-        int amount = 20;
+        int amount = Define.ENDLESS_REINFORCE_COUNT;
         if( is_double )
         {
             amount *= 2;
@@ -173,7 +173,7 @@ public class Reinforce_Mgr : MonoBehaviour
         if( Game_Data.Ins().Gold >= gold_cost )
         {
             Game_Data.Ins().Gold -= gold_cost;
-            gold_cost += 300; // 刷新成功 +300
+            gold_cost += Define.ENDLESS_REFRESH_COST; // 刷新成功 +300
             gold_txt.text = gold_cost.ToString ();
             if( Game_Data.Ins().Gold >= gold_cost )
             {
@@ -271,14 +271,14 @@ public class Reinforce_Mgr : MonoBehaviour
     /// </summary>
     public void Apply ()
     {
-        int amount = 20;
+        int amount = Define.ENDLESS_REINFORCE_COUNT;
         if( is_double )
         {
             amount *= 2;
         }
         Rule.Skill_Data data = reinforce_item [select_id];
         bool is_success = false;
-        for ( int i = 1; i < 5; i++ )
+        for ( int i = 1; i < Define.EQUIP_COUNT; i++ )
         {
             // 如果已经装备有相同道具，则加成已存在的
             if( Game_Manager.Ins().skill_list [i] != null && Game_Manager.Ins().skill_list[i].skill_data.Index == data.Index )
@@ -292,7 +292,7 @@ public class Reinforce_Mgr : MonoBehaviour
         if( is_success == false )
         {
             // 寻找合适的格子替换掉
-            for( int i = 1; i < 5; i++ )
+            for( int i = 1; i < Define.EQUIP_COUNT; i++ )
             {
                 if( Game_Manager.Ins().skill_list [i] == null || Game_Manager.Ins().skill_list[i].equip_count <= 0 )
                 {
@@ -320,12 +320,12 @@ public class Reinforce_Mgr : MonoBehaviour
     // 显示丢弃选项
     private void Show_Drop_Pop ()
     {
-        int amount = 20;
+        int amount = Define.ENDLESS_REINFORCE_COUNT;
         if( is_double )
         {
             amount *= 2;
         }        
-        for( int i = 1; i < 5; i++ )
+        for( int i = 1; i < Define.EQUIP_COUNT; i++ )
         {
             drop_ele_list [i - 1].Set_Skill (i, Game_Manager.Ins().skill_list [i].skill_data, Game_Manager.Ins().skill_list[i].equip_count, true);
         }
@@ -342,7 +342,7 @@ public class Reinforce_Mgr : MonoBehaviour
         // id 为 5 则抛弃新道具
         if( id != 5 )
         {
-            int amount = 20;
+            int amount = Define.ENDLESS_REINFORCE_COUNT;
             if( is_double )
             {
                 amount *= 2;

@@ -109,7 +109,7 @@ public class Victory_Stage : Menu_Manager
         character_bouns_txt.text = " x " + Game_Manager.Charm_Factor.ToString ("P0");
 
         // 赏金 = 一定和 kill_score 有关系的数值 ，计算（* 系数 * Game_Manager.charm_factor） 向上取整
-        gold = Mathf.CeilToInt ((Game_Manager.Ins ().kill_reward / 10f));
+        gold = Mathf.CeilToInt ((Game_Manager.Ins ().kill_reward / (float)Define.KILL_REWARD_FACTOR));
 
         // 初始化，以便计算动画
         show_gold = gold;
@@ -229,7 +229,7 @@ public class Victory_Stage : Menu_Manager
         string next_stage_id = (id + 1).ToString ();
 
         // 解锁无尽模式
-        if( id >= 30 )
+        if( id >= Define.ENDLESS_UNLOCK )
         {
             Game_Data.Ins().Endless_Unlock = true;
         }

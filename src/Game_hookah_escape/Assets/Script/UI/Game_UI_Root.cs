@@ -200,7 +200,7 @@ public class Game_UI_Root : UI_Root
 
     public void Init_Skill_Btn()
     {
-        for(int i = 1;i < 5;i++)
+        for(int i = 1;i < Define.EQUIP_COUNT;i++)
         {
             btn_list[i].Init();
         }

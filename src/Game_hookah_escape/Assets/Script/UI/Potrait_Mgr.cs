@@ -33,13 +33,13 @@ public class Potrait_Mgr : MonoBehaviour
         }
         else if (Game_Manager.Is_Blind && Game_Manager.Ins().Awake_Buff_Count <= 0)
         {
-            if (Game_Manager.Ins().blood < 0.3f * Game_Manager.Ins().blood_limit)
+            if (Game_Manager.Ins().blood < Define.POTRAIT_3_HP * Game_Manager.Ins().blood_limit)
             {
                 potrait_ani.Play(Get_Character_String() + "Sleepy_Wait_3");
-            } else if (Game_Manager.Ins().blood < 0.6f * Game_Manager.Ins().blood_limit)
+            } else if (Game_Manager.Ins().blood < Define.POTRAIT_2_HP * Game_Manager.Ins().blood_limit)
             {
                 potrait_ani.Play(Get_Character_String() + "Sleepy_Wait_2");
-            } else if (Game_Manager.Ins().blood < 1.0f * Game_Manager.Ins().blood_limit)
+            } else if (Game_Manager.Ins().blood < Define.POTRAIT_1_HP * Game_Manager.Ins().blood_limit)
             {
                 potrait_ani.Play(Get_Character_String() + "Sleepy_Wait_1");
             } else
@@ -48,13 +48,13 @@ public class Potrait_Mgr : MonoBehaviour
             }
         } else
         {
-            if (Game_Manager.Ins().blood < 0.3f * Game_Manager.Ins().blood_limit)
+            if (Game_Manager.Ins().blood < Define.POTRAIT_3_HP * Game_Manager.Ins().blood_limit)
             {
                 potrait_ani.Play(Get_Character_String() + "Wait_3");
-            } else if (Game_Manager.Ins().blood < 0.6f * Game_Manager.Ins().blood_limit)
+            } else if (Game_Manager.Ins().blood < Define.POTRAIT_2_HP * Game_Manager.Ins().blood_limit)
             {
                 potrait_ani.Play(Get_Character_String() + "Wait_2");
-            } else if (Game_Manager.Ins().blood < 1.0f * Game_Manager.Ins().blood_limit)
+            } else if (Game_Manager.Ins().blood < Define.POTRAIT_1_HP * Game_Manager.Ins().blood_limit)
             {
                 potrait_ani.Play(Get_Character_String() + "Wait_1");
             } else
@@ -71,13 +71,13 @@ public class Potrait_Mgr : MonoBehaviour
         {
             potrait_ani.Play("Baby_Be_Bite", 0, 0);
         } else if (Game_Manager.Ins().shield <= 0){
-            if (Game_Manager.Ins().blood < 0.3f * Game_Manager.Ins().blood_limit)
+            if (Game_Manager.Ins().blood < Define.POTRAIT_3_HP * Game_Manager.Ins().blood_limit)
             {
                 potrait_ani.Play(Get_Character_String() + "Be_Bite_3", 0, 0);
-            } else if (Game_Manager.Ins().blood < 0.6f * Game_Manager.Ins().blood_limit)
+            } else if (Game_Manager.Ins().blood < Define.POTRAIT_2_HP * Game_Manager.Ins().blood_limit)
             {
                 potrait_ani.Play(Get_Character_String() + "Be_Bite_2", 0, 0);
-            } else if (Game_Manager.Ins().blood < 1.0f * Game_Manager.Ins().blood_limit)
+            } else if (Game_Manager.Ins().blood < Define.POTRAIT_1_HP * Game_Manager.Ins().blood_limit)
             {
                 potrait_ani.Play(Get_Character_String() + "Be_Bite_1", 0, 0);
             } else
