@@ -54,7 +54,7 @@ public class Audio_Manager : MonoBehaviour {
 		heal_volume = 1;
 		if(volume_down_bgm_queue.Count>0){
 			foreach(AudioSource audio in volume_down_bgm_queue){
-				audio.volume -= Configure_Data.Ins().Bgm_Volume/2 * Time.deltaTime;
+				audio.volume -= Configure_Data.Ins().Bgm_Volume/Define.BGM_FADE_OUT_TIME * Time.deltaTime;
 			}
 			AudioSource temp_audio = volume_down_bgm_queue.Peek();
 			if(temp_audio.volume <= 0){
@@ -70,7 +70,7 @@ public class Audio_Manager : MonoBehaviour {
 			}
 		}
 		if(warming_fade_out){
-			mosquito_warming.volume -= Configure_Data.Ins().Se_Volume*Time.deltaTime/0.5f;
+			mosquito_warming.volume -= Configure_Data.Ins().Se_Volume*Time.deltaTime/Define.MOSQUITO_WARMING_FADE_OUT_TIME;
 			if(mosquito_warming.volume <= 0){
 				warming_fade_out = false;
 				mosquito_warming.Stop();
@@ -107,7 +107,7 @@ public class Audio_Manager : MonoBehaviour {
 		temp_audio.clip = clip;
 		temp_audio.loop = true;
 		temp_audio.volume = Configure_Data.Ins().Bgm_Volume;
-		temp_audio.PlayDelayed(1);
+		temp_audio.PlayDelayed(Define.BGM_SWITCH_DELAY);
 		foreach(AudioSource audio in normal_bgm_list){
 			volume_down_bgm_queue.Enqueue(audio);
 		}

@@ -30,17 +30,17 @@ public class Camera_Manager : MonoBehaviour {
 		light_mask_render.material.SetColor("mask_color",Color.black);
 		if(Screen.width/Screen.height>0){//screen相对方型时， x占比大
 			int temp_width = Screen.width*UI_Root.screen_height/Screen.height;
-			if( temp_width>=640){
-				light_mask_render.transform.localScale = new Vector3(100f*(temp_width+1)/640f,100,1);
+			if( temp_width>=Define.SCREEN_WIDTH){
+				light_mask_render.transform.localScale = new Vector3(100f*(temp_width+1)/Define.SCREEN_WIDTH,100,1);
 			}else{
-				light_mask_render.transform.localScale = new Vector3(100,100f*(UI_Root.screen_height+1)/1136f,1);
+				light_mask_render.transform.localScale = new Vector3(100,100f*(UI_Root.screen_height+1)/Define.SCREEN_HEIGHT,1);
 			}
 		}else{
 			int temp_height = Screen.height*UI_Root.screen_width/Screen.width;
-			if(temp_height >= 1136){
-				light_mask_render.transform.localScale = new Vector3(100,100f*(temp_height+1)/1136f,1);
+			if(temp_height >= Define.SCREEN_HEIGHT){
+				light_mask_render.transform.localScale = new Vector3(100,100f*(temp_height+1)/Define.SCREEN_HEIGHT,1);
 			}else{
-				light_mask_render.transform.localScale = new Vector3(100f*(UI_Root.screen_width+1)/640f,100,1);
+				light_mask_render.transform.localScale = new Vector3(100f*(UI_Root.screen_width+1)/Define.SCREEN_WIDTH,100,1);
 			}
 		}
 
