@@ -1,5 +1,4 @@
 // Stand-in for I2 Localization (I2.Loc plug-in): no translations exist, so a term comes back as itself.
-using UnityEngine;
 
 namespace I2.Loc
 {
@@ -7,7 +6,6 @@ namespace I2.Loc
     {
         public static string CurrentLanguage { get; set; } = "English";
 
-        public static string GetTermTranslation(string Term, bool FixForRTL = true, int maxLineLengthForRTL = 0, bool ignoreRTLnumbers = true,
-            bool applyParameters = false, GameObject localParametersRoot = null, string overrideLanguage = null, bool allowLocalizedParameters = true) => Term;
+        public static string GetTermTranslation(string Term) => Term;
     }
 }
