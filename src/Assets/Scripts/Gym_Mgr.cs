@@ -58,16 +58,16 @@ public class Gym_Mgr : Menu_Manager
         lock_list[2].SetActive(!Game_Data.Ins().Character_Lock[Define.Character.Older_Sister]);
         lock_list[3].SetActive(!Game_Data.Ins().Character_Lock[Define.Character.Cat]);
 
-        int level = 0;
+        int life = 0;
         switch (select_character)
         {
             case Define.Character.Father:
-                level = 16;
+                life = 16;
                 talent_txt.text = LocalizationManager.GetTermTranslation("Talent_" + select_character.ToString()) + " Lv." + Game_Data.Ins().Strength_Lv;
                 talent_des_txt.text = Insert_Value_Utils.Do_Insert_Value_By_Key("Talent_Des_" + select_character.ToString(), (10 + Game_Data.Ins().Strength_Lv * 3).ToString());
                 break;
             case Define.Character.Mother:
-                level = 12;
+                life = 12;
                 if (Game_Data.Ins().Character_Lock[select_character])
                 {
                     talent_txt.text = LocalizationManager.GetTermTranslation("Talent_" + select_character.ToString()) + " Lv." + Game_Data.Ins().Charm_Lv;
@@ -80,7 +80,7 @@ public class Gym_Mgr : Menu_Manager
                 }
                 break;
             case Define.Character.Older_Sister:
-                level = 8;
+                life = 8;
                 if (Game_Data.Ins().Character_Lock[select_character])
                 {
                     talent_txt.text = LocalizationManager.GetTermTranslation("Talent_" + select_character.ToString()) + " Lv." + Game_Data.Ins().Agile_Lv;
@@ -93,7 +93,7 @@ public class Gym_Mgr : Menu_Manager
                 }
                 break;
             case Define.Character.Cat:
-                level = 6;
+                life = 6;
                 if (Game_Data.Ins().Character_Lock[select_character])
                 {
                     talent_txt.text = LocalizationManager.GetTermTranslation("Talent_" + select_character.ToString()) + " Lv." + Game_Data.Ins().Will_Lv;
@@ -111,7 +111,7 @@ public class Gym_Mgr : Menu_Manager
 
         for (int i = 0; i < life_list.Count; i++)
         {
-            life_list[i].SetActive(i < level);
+            life_list[i].SetActive(i < life);
         }
 
         ability_txt.text = LocalizationManager.GetTermTranslation("Ability_" + select_character.ToString());

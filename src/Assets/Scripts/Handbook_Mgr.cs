@@ -105,8 +105,8 @@ public class Handbook_Mgr : Menu_Manager
 
     public void Turn_Left()
     {
-        bool flag = false;
-        while (!flag)
+        bool found = false;
+        while (!found)
         {
             show_id--;
             if (show_id < 0)
@@ -116,7 +116,7 @@ public class Handbook_Mgr : Menu_Manager
             Rule.Monster_Data md = list[show_id];
             if (Game_Data.Ins().Achieve_Kill_Type[md.Index] > 0)
             {
-                flag = true;
+                found = true;
                 pop_mgr.Do_Show(md);
             }
         }
@@ -125,8 +125,8 @@ public class Handbook_Mgr : Menu_Manager
 
     public void Turn_Right()
     {
-        bool flag = false;
-        while (!flag)
+        bool found = false;
+        while (!found)
         {
             show_id++;
             if (show_id >= list.Count)
@@ -136,7 +136,7 @@ public class Handbook_Mgr : Menu_Manager
             Rule.Monster_Data md = list[show_id];
             if (Game_Data.Ins().Achieve_Kill_Type[md.Index] > 0)
             {
-                flag = true;
+                found = true;
                 pop_mgr.Do_Show(md);
             }
         }

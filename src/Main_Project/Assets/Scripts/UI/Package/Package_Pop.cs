@@ -392,8 +392,8 @@ public class Package_Pop : Shop_Pop
                 break;
             }
         }
-        bool b = false;
-        for (int n = 0; n < sk_list.Count && !b; n++)
+        bool found = false;
+        for (int n = 0; n < sk_list.Count && !found; n++)
         {
             index_index -= 1;
             if (index_index < 0)
@@ -405,7 +405,7 @@ public class Package_Pop : Shop_Pop
             {
                 if (Game_Data.Ins().Skill_Storage[sd.Index] > 0)
                 {
-                    b = true;
+                    found = true;
                     Do_Show(sd.Index, menu_type_id, -1, sk_list);
                 }
             }
@@ -413,7 +413,7 @@ public class Package_Pop : Shop_Pop
             {
                 if (Game_Data.Ins().Skill_Lock[sd.Index])
                 {
-                    b = true;
+                    found = true;
                     Do_Show(sd.Index, menu_type_id, -1, sk_list);
                 }
             }
@@ -432,8 +432,8 @@ public class Package_Pop : Shop_Pop
                 break;
             }
         }
-        bool b = false;
-        for (int n = 0; n < sk_list.Count && !b; n++)
+        bool found = false;
+        for (int n = 0; n < sk_list.Count && !found; n++)
         {
             index_index += 1;
             if (index_index >= sk_list.Count)
@@ -445,7 +445,7 @@ public class Package_Pop : Shop_Pop
             {
                 if (Game_Data.Ins().Skill_Storage[sd.Index] > 0)
                 {
-                    b = true;
+                    found = true;
                     Do_Show(sd.Index, menu_type_id, -1, sk_list);
                 }
             }
@@ -453,7 +453,7 @@ public class Package_Pop : Shop_Pop
             {
                 if (Game_Data.Ins().Skill_Lock[sd.Index])
                 {
-                    b = true;
+                    found = true;
                     Do_Show(sd.Index, menu_type_id, -1, sk_list);
                 }
             }
