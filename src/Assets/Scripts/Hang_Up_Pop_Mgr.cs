@@ -20,10 +20,10 @@ public class Hang_Up_Pop_Mgr : MonoBehaviour
             string str = Define.TEXT_COLOR[3] + ((int)time.TotalHours).ToString("00") + time.ToString("':'mm':'ss") + Define.COLOR_END;
             des_txt.text = Insert_Value_Utils.Do_Insert_Value_By_Key("UI_Login_Produce_Des", str);
             int count = 0;
-            foreach (var pair in produce_list)
+            foreach (var item in produce_list)
             {
                 item_list[count].gameObject.SetActive(true);
-                item_list[count].Init(pair.Item_Index, pair.Package_Count);
+                item_list[count].Init(item.Item_Index, item.Package_Count);
                 count++;
             }
             for (int i = count; i < 6; i++)

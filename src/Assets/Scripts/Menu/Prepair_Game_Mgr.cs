@@ -64,17 +64,17 @@ public class Prepair_Game_Mgr : Menu_Manager
         }
 
         storage_list = new Dictionary<string, Skill_Element>();
-        List<Skill_Data> ele_list = new List<Skill_Data>();
+        List<Skill_Data> skill_list = new List<Skill_Data>();
         foreach (var item in Game_Data.Ins().Skill_Storage)
         {
             Skill_Data skill = Sys_Data.Ins().Skill[item.Key];
             if (skill.Achieve_Type >= 0 && skill.Is_Item)
             {
-                ele_list.Add(skill);
+                skill_list.Add(skill);
             }
         }
-        ele_list.Sort((p1, p2) => { return p1.Priority.CompareTo(p2.Priority); });
-        foreach (var item in ele_list)
+        skill_list.Sort((p1, p2) => { return p1.Priority.CompareTo(p2.Priority); });
+        foreach (var item in skill_list)
         {
             Skill_Element ele = Object.Instantiate(element_prefab).GetComponent<Skill_Element>();
             ele.transform.SetParent(content_trans, false);
