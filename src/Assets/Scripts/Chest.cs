@@ -65,7 +65,7 @@ public class Chest_Pop : Shop_Pop
 		{
 			gift = Utils.Get_Chest(Sys_Data.Ins().AD_Chest_Weight);
 
-			for (int i = 0; i < 10; i++)
+			for (int i = 0; i < Define.CHEST_TYPE_COUNT; i++)
 			{
 				Rule.Skill_Data sd = Sys_Data.Ins().Skill[gift[i].Item_Index];
 				ele_list[i].Init(sd.Index, gift[i].Package_Count * sd.Chest_Package);
@@ -137,7 +137,7 @@ public class Chest_Pop : Shop_Pop
 	{
 		if (is_get_item)
 		{
-			for (int i = 0; i < 10; i++)
+			for (int i = 0; i < Define.CHEST_TYPE_COUNT; i++)
 			{
 				Rule.Skill_Data sd = Sys_Data.Ins().Skill[gift[i].Item_Index];
 				Game_Data.Ins().Skill_Storage[gift[i].Item_Index] += gift[i].Package_Count * sd.Chest_Package;

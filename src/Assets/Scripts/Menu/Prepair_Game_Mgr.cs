@@ -58,7 +58,7 @@ public class Prepair_Game_Mgr : Menu_Manager
 
     void Init()
     {
-        for (int i = 1; i < 5; i++)
+        for (int i = 1; i < Define.EQUIP_COUNT; i++)
         {
             equip_list[i - 1].Set_Skill(i);
         }
@@ -252,7 +252,7 @@ public class Prepair_Game_Mgr : Menu_Manager
 
     public void Refresh_Storage()
     {
-        for (int i = 1; i < 5; i++)
+        for (int i = 1; i < Define.EQUIP_COUNT; i++)
         {
             string id = Game_Data.Ins().Equip_List[i];
             if (id.Length > 0 && id != "NoUse")
@@ -338,7 +338,7 @@ public class Prepair_Game_Mgr : Menu_Manager
     public void Show_Tutorial()
     {
         bool new_player = true;
-        for (int i = 1; i < 5; i++)
+        for (int i = 1; i < Define.EQUIP_COUNT; i++)
         {
             if (Game_Data.Ins().Equip_List[i].Length > 0 && Game_Data.Ins().Equip_List[i] != "NoUse")
             {

@@ -53,7 +53,7 @@ public class Skill_Element : MonoBehaviour
                 int amount = Game_Data.Ins().Skill_Storage[Storage_Id];
                 if (Game_Manager.Is_Endless)
                 {
-                    amount = Mathf.Min(30, amount);
+                    amount = Mathf.Min(Define.ENDLESS_ITEM_LIMIT, amount);
                 }
                 amount_txt.text = amount.ToString();
             }
@@ -91,7 +91,7 @@ public class Skill_Element : MonoBehaviour
                 cover_txt.text = LocalizationManager.GetTermTranslation("UI_Prepair_UnEquip");
                 if (Game_Manager.Is_Endless)
                 {
-                    amount = Mathf.Max(0,amount - 30);
+                    amount = Mathf.Max(0,amount - Define.ENDLESS_ITEM_LIMIT);
                 }
                 else
                 {
@@ -122,7 +122,7 @@ public class Skill_Element : MonoBehaviour
             }
             else
             {
-                for (int i = 1; i < 5; i++)
+                for (int i = 1; i < Define.EQUIP_COUNT; i++)
                 {
                     if (Game_Data.Ins().Equip_List[i] == Storage_Id)
                     {
@@ -139,7 +139,7 @@ public class Skill_Element : MonoBehaviour
                     return;
                 }
                 int empty_slot = 0;
-                for (int i = 1; i < 5; i++)
+                for (int i = 1; i < Define.EQUIP_COUNT; i++)
                 {
                     string equip_id = Game_Data.Ins().Equip_List[i];
                     if (equip_id.Length <= 0 || equip_id == "NoUse")

@@ -38,7 +38,7 @@ public class Stage_Select_Mgr : Menu_Manager
         element.Init_Element("Tutorial");
         element_list.Add(element);
 
-        for (int i = 1; i <= 45; i++)
+        for (int i = Define.MIN_STAGE_ID; i <= Define.MAX_STAGE_ID; i++)
         {
             element = Instantiate(element_prefab).GetComponent<Stage_Element>();
             element.transform.SetParent(content_trans, false);

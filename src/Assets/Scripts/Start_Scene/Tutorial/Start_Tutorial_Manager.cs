@@ -161,7 +161,7 @@ public class Start_Tutorial_Manager : MonoBehaviour
     {
         bool check_equip = false;
 
-        for (int i = 1; i < 5; i++)
+        for (int i = 1; i < Define.EQUIP_COUNT; i++)
         {
             if (Game_Data.Ins().Equip_List[i].Length > 0 &&
                 Game_Data.Ins().Equip_List[i] != "NoUse")
