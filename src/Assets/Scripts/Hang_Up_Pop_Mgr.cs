@@ -26,7 +26,7 @@ public class Hang_Up_Pop_Mgr : MonoBehaviour
                 item_list[count].Init(item.Item_Index, item.Package_Count);
                 count++;
             }
-            for (int i = count; i < 6; i++)
+            for (int i = count; i < Define.FACTORY_LINE_LIMIT; i++)
             {
                 item_list[i].gameObject.SetActive(false);
             }

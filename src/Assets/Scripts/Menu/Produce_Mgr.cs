@@ -92,7 +92,7 @@ public class Produce_Mgr : MonoBehaviour
                     Produce_Time_Limit /= 1.25f;
                 }
 
-                int Limit_Count = line.Storage_Limit_Lv * 5 + 20;
+                int Limit_Count = line.Storage_Limit_Lv * Define.FACTORY_STORAGE_UPGRADE + Define.FACTORY_STORAGE_BASE;
                 if (Game_Data.Ins().Is_Factory_Storage_Up)
                 {
                     Limit_Count *= 2;
