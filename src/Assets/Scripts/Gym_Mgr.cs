@@ -62,16 +62,16 @@ public class Gym_Mgr : Menu_Manager
         switch (select_character)
         {
             case Define.Character.Father:
-                life = 16;
+                life = Define.PLAYER_BASIC_HP_FATHER;
                 talent_txt.text = LocalizationManager.GetTermTranslation("Talent_" + select_character.ToString()) + " Lv." + Game_Data.Ins().Strength_Lv;
-                talent_des_txt.text = Insert_Value_Utils.Do_Insert_Value_By_Key("Talent_Des_" + select_character.ToString(), (10 + Game_Data.Ins().Strength_Lv * 3).ToString());
+                talent_des_txt.text = Insert_Value_Utils.Do_Insert_Value_By_Key("Talent_Des_" + select_character.ToString(), (Define.BASIC_STRENGTH_DAMAGE + Game_Data.Ins().Strength_Lv * Define.STRENGTH_DAMAGE_PER_LV).ToString());
                 break;
             case Define.Character.Mother:
-                life = 12;
+                life = Define.PLAYER_BASIC_HP_MOTHER;
                 if (Game_Data.Ins().Character_Lock[select_character])
                 {
                     talent_txt.text = LocalizationManager.GetTermTranslation("Talent_" + select_character.ToString()) + " Lv." + Game_Data.Ins().Charm_Lv;
-                    talent_des_txt.text = Insert_Value_Utils.Do_Insert_Value_By_Key("Talent_Des_" + select_character.ToString(), Utils.Convert_float_To_Percent(Game_Data.Ins().Charm_Lv * 0.05f));
+                    talent_des_txt.text = Insert_Value_Utils.Do_Insert_Value_By_Key("Talent_Des_" + select_character.ToString(), Utils.Convert_float_To_Percent(Game_Data.Ins().Charm_Lv * Define.CHARM_EFFECT_PER_LV));
                 }
                 else
                 {
@@ -80,11 +80,11 @@ public class Gym_Mgr : Menu_Manager
                 }
                 break;
             case Define.Character.Older_Sister:
-                life = 8;
+                life = Define.PLAYER_BASIC_HP_SISTER;
                 if (Game_Data.Ins().Character_Lock[select_character])
                 {
                     talent_txt.text = LocalizationManager.GetTermTranslation("Talent_" + select_character.ToString()) + " Lv." + Game_Data.Ins().Agile_Lv;
-                    talent_des_txt.text = Insert_Value_Utils.Do_Insert_Value_By_Key("Talent_Des_" + select_character.ToString(), Utils.Convert_float_To_Percent(Game_Data.Ins().Agile_Lv * 0.05f));
+                    talent_des_txt.text = Insert_Value_Utils.Do_Insert_Value_By_Key("Talent_Des_" + select_character.ToString(), Utils.Convert_float_To_Percent(Game_Data.Ins().Agile_Lv * Define.AGILE_EFFECT_PER_LV));
                 }
                 else
                 {
@@ -93,7 +93,7 @@ public class Gym_Mgr : Menu_Manager
                 }
                 break;
             case Define.Character.Cat:
-                life = 6;
+                life = Define.PLAYER_BASIC_HP_CAT;
                 if (Game_Data.Ins().Character_Lock[select_character])
                 {
                     talent_txt.text = LocalizationManager.GetTermTranslation("Talent_" + select_character.ToString()) + " Lv." + Game_Data.Ins().Will_Lv;
