@@ -272,7 +272,7 @@ public class Character_Select_Mgr : Menu_Manager
 		{
 			Gold_Cost_Pop_Mgr pop_mgr = Start_UI_Root.Ins().gold_cost_pop_mgr;
 			string title = I2.Loc.LocalizationManager.GetTermTranslation("UI_Unlock_Character");
-			string cha_name = I2.Loc.LocalizationManager.GetTermTranslation("Ability_" + select_character.ToString());
+			string des = I2.Loc.LocalizationManager.GetTermTranslation("Ability_" + select_character.ToString());
 			int gold = 50000;
 			switch (select_character)
 			{
@@ -285,7 +285,7 @@ public class Character_Select_Mgr : Menu_Manager
 					gold = 150000;
 					break;
 			}
-			pop_mgr.Show(2, title, cha_name, gold, true, Unlock_Callback);
+			pop_mgr.Show(2, title, des, gold, true, Unlock_Callback);
 
 		}
 	}

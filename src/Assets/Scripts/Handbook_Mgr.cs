@@ -61,8 +61,8 @@ public class Handbook_Mgr : Menu_Manager
             ele_list.Add(list[i].Index, temp);
         }
         Vector2 size = content_trans.rect.size;
-        int y = (list.Count + 2) / 3;
-        size.y = Mathf.Max(view_rect.rect.height, y * (grid.cellSize.y + grid.spacing.y) - grid.spacing.y + 20);
+        int row = (list.Count + 2) / 3;
+        size.y = Mathf.Max(view_rect.rect.height, row * (grid.cellSize.y + grid.spacing.y) - grid.spacing.y + 20);
         content_trans.sizeDelta = size;
         scroll_tip.On_Value_Change();
     }

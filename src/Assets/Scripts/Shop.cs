@@ -75,14 +75,14 @@ public class Buy_Item_Pop : Shop_Pop
 
 		package_txt.text = "×" + sd.Package_Amount.ToString();
 
-		int pre = Game_Data.Ins().Skill_Lv[sd.Index];
-		if (pre>= 9)
+		int lv = Game_Data.Ins().Skill_Lv[sd.Index];
+		if (lv>= 9)
 		{
 			lv_txt.text = "Lv.Max";
 		}
 		else
 		{
-			lv_txt.text = "Lv." + (pre + 1).ToString();
+			lv_txt.text = "Lv." + (lv + 1).ToString();
 		}
 
 
