@@ -196,7 +196,7 @@ public class Game_Data
 			Achieve_Produce_Get.Add(skill_key, 0);
 			Achieve_Kill_By_Skill.Add(skill_key, 0);
 			Achieve_Skill_Upgrade_Get.Add(skill_key, 0);
-			Skill_Lock.Add(skill_key, value: false);
+			Skill_Lock.Add(skill_key, false);
 		}
 		Skill_Storage["Hand"] = 1;
 		Skill_Storage["Swatter"] = 30;
@@ -244,10 +244,10 @@ public class Game_Data
 			Password = Create_Random_Password();
 		}
 		Character_Lock = new Dictionary<Define.Character, bool>();
-		Character_Lock.Add(Define.Character.Father, value: true);
-		Character_Lock.Add(Define.Character.Mother, value: false);
-		Character_Lock.Add(Define.Character.Older_Sister, value: false);
-		Character_Lock.Add(Define.Character.Cat, value: false);
+		Character_Lock.Add(Define.Character.Father, true);
+		Character_Lock.Add(Define.Character.Mother, false);
+		Character_Lock.Add(Define.Character.Older_Sister, false);
+		Character_Lock.Add(Define.Character.Cat, false);
 	}
 
 	public void Override_Data(Game_Data new_data)
@@ -270,19 +270,19 @@ public class Game_Data
 			Character_Lock = new Dictionary<Define.Character, bool>();
 			if (!Character_Lock.ContainsKey(Define.Character.Father))
 			{
-				Character_Lock.Add(Define.Character.Father, value: true);
+				Character_Lock.Add(Define.Character.Father, true);
 			}
 			if (!Character_Lock.ContainsKey(Define.Character.Mother))
 			{
-				Character_Lock.Add(Define.Character.Mother, value: false);
+				Character_Lock.Add(Define.Character.Mother, false);
 			}
 			if (!Character_Lock.ContainsKey(Define.Character.Older_Sister))
 			{
-				Character_Lock.Add(Define.Character.Older_Sister, value: false);
+				Character_Lock.Add(Define.Character.Older_Sister, false);
 			}
 			if (!Character_Lock.ContainsKey(Define.Character.Cat))
 			{
-				Character_Lock.Add(Define.Character.Cat, value: false);
+				Character_Lock.Add(Define.Character.Cat, false);
 			}
 		}
 		foreach (string key in Sys_Data.Ins().Skill.Keys)
@@ -313,7 +313,7 @@ public class Game_Data
 			}
 			if (!Skill_Lock.ContainsKey(key))
 			{
-				Skill_Lock.Add(key, value: false);
+				Skill_Lock.Add(key, false);
 			}
 		}
 		foreach (string monster_key in Sys_Data.Ins().Monster.Keys)
