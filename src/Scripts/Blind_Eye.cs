@@ -55,9 +55,9 @@ public class Blind_Eye : MonoBehaviour
 		if (Game_Manager.Ins().Awake_Buff_Count <= 0)
 		{
 			is_shrink = true;
-			base.transform.DOKill(complete: false);
-			base.transform.localScale = new Vector3(220f, 220f, 1f);
-			base.transform.DOScale(180f, 3f);
+			transform.DOKill(complete: false);
+			transform.localScale = new Vector3(220f, 220f, 1f);
+			transform.DOScale(180f, 3f);
 		}
 		dodge_speed = 1500f;
 		ani.Play("Blind_Close_1", 0, 0f);
@@ -69,8 +69,8 @@ public class Blind_Eye : MonoBehaviour
 	{
 		if (Game_Manager.Is_Blind)
 		{
-			base.transform.DOKill(complete: false);
-			base.transform.localScale = new Vector3(220f, 220f, 1f);
+			transform.DOKill(complete: false);
+			transform.localScale = new Vector3(220f, 220f, 1f);
 			is_shrink = false;
 			ani.Play("Blind_Close_1", 0, 0f);
 		}
@@ -81,13 +81,13 @@ public class Blind_Eye : MonoBehaviour
 		if (Game_Manager.Ins().Awake_Buff_Count <= 0 && !is_shrink)
 		{
 			is_shrink = true;
-			base.transform.DOScale(180f, 3f);
+			transform.DOScale(180f, 3f);
 		}
 	}
 
 	private void Do_Move()
 	{
-		Vector2 origin_v2 = base.transform.position;
+		Vector2 origin_v2 = transform.position;
 		Vector2 direction = target_pos - origin_v2;
 		float move_distance = dodge_speed * Time.deltaTime;
 		if (!Is_In_Save_Area() || Math_Utils.Get_Dis_SQR(direction) <= move_distance * move_distance)
@@ -112,7 +112,7 @@ public class Blind_Eye : MonoBehaviour
 			}
 		}
 		Vector3 position = origin_v2 + speed_v2 * Time.deltaTime;
-		base.transform.position = position;
+		transform.position = position;
 	}
 
 	private void Set_Target()

@@ -14,8 +14,8 @@ public class Cover_Mosquito : Mosquito
 		acceleration = dodge_speed * Define.ACCELERATE_FACTOR;
 		Set_Target();
 		speed_v2 = target_pos * dodge_speed / Math_Utils.Get_Dis(target_pos);
-		base.transform.localEulerAngles = new Vector3(0f, 0f, Random.Range(-15, 15));
-		base.transform.localScale = Vector3.zero;
+		transform.localEulerAngles = new Vector3(0f, 0f, Random.Range(-15, 15));
+		transform.localScale = Vector3.zero;
 		sp.flipX = Random.Range(0, 2) == 0;
 		sp.color = Color.white;
 		ani.Play(ani_key + "_fly");
@@ -68,12 +68,12 @@ public class Cover_Mosquito : Mosquito
 	protected override void Do_Scale()
 	{
 		float new_scale = dis * 0.75f;
-		base.transform.localScale = new Vector3(new_scale, new_scale, 0f);
+		transform.localScale = new Vector3(new_scale, new_scale, 0f);
 	}
 
 	protected override void Do_Move()
 	{
-		Vector2 origin_v2 = base.transform.localPosition;
+		Vector2 origin_v2 = transform.localPosition;
 		Vector2 direction = target_pos - origin_v2;
 		float move_distance = dodge_speed * Time.deltaTime;
 		if (Math_Utils.Get_Dis_SQR(direction) <= move_distance * move_distance)
@@ -95,7 +95,7 @@ public class Cover_Mosquito : Mosquito
 		}
 		Vector3 final_v3 = origin_v2 + speed_v2 * Time.deltaTime * (50f + dis) / 150f;
 		final_v3.z = 200f - dis;
-		base.transform.localPosition = final_v3;
+		transform.localPosition = final_v3;
 	}
 
 	public override void Dispel()

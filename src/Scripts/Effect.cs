@@ -41,8 +41,8 @@ public class Effect : MonoBehaviour
 		{
 			if (mos_target.hp > 0f)
 			{
-				base.transform.position = mos_target.transform.position;
-				base.transform.localScale = mos_target.transform.localScale * scale_f;
+				transform.position = mos_target.transform.position;
+				transform.localScale = mos_target.transform.localScale * scale_f;
 			}
 			else
 			{
@@ -85,9 +85,9 @@ public class Effect : MonoBehaviour
 	{
 		if (skill_data != null && skill_data.Light_Effect_Name.Length > 0)
 		{
-			float d = base.transform.localScale.x * skill_data.Light_Effect_Scale;
+			float d = transform.localScale.x * skill_data.Light_Effect_Scale;
 			Vector3 scale = new Vector3(d, d, 1f);
-			Game_Manager.Ins().Add_Light_Effect(base.transform.position, Vector3.zero, scale, skill_data.Light_Effect_Name);
+			Game_Manager.Ins().Add_Light_Effect(transform.position, Vector3.zero, scale, skill_data.Light_Effect_Name);
 		}
 	}
 
